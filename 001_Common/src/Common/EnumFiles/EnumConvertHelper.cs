@@ -1,0 +1,19 @@
+using System;
+using System.Reflection;
+
+namespace jalnoRo.Common.EnumFiles
+{
+    public static class EnumConvertHelper
+    {
+        public static string GetDescription(this Enum val)
+        {
+            var attribute = Attribute.GetCustomAttribute(val.GetType().GetField(val.ToString()), typeof(System.ComponentModel.DescriptionAttribute));
+            if (attribute != null)
+            {
+                return ((System.ComponentModel.DescriptionAttribute)attribute).Description;
+            }
+
+            return val.ToString();
+        }
+    }
+}
