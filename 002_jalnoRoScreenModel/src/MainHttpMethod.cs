@@ -435,7 +435,7 @@ namespace jalnoRo.ScreenModel
         /// <summary>
         /// 创建模组映射
         /// </summary>
-        public async Task<JalnoRoGetProgressResult> CreateMappingPlan(JalnoRoGetMappingPlanProgressParam param)
+        public async Task<JalnoRoGetProgressResult> CreateMappingPlan(JalnoRoCreateMappingPlanProgressParam param)
         {
             JalnoRoGetProgressResult ret = new JalnoRoGetProgressResult();
             ret.ErrorCode = (int)EErrorCode.NetworkOperationFailed;

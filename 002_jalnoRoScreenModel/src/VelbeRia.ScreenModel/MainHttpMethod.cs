@@ -123,6 +123,7 @@ namespace jalnoRo.ScreenModel
                 else
                 {
                     con.SetUrlOk();
+                    break;
                 }
             }
 
@@ -394,6 +395,7 @@ namespace jalnoRo.ScreenModel
                 else
                 {
                     con.SetUrlOk();
+                    break;
                 }
             }
 

@@ -38,7 +38,7 @@ namespace jalnoRo.ScreenModel
                     rst.ReturnData = SerializerHelper.DeserializeToObject<CzGetTaskProgressResponseData>(strResult.ReturnData);
                     rst.ErrorCode = strResult.ErrorCode; ;
                 }
-                else if (strResult.ErrorCode == (int)EErrorCode.Unauthorized)
+                else if (strResult.ErrorCode == 255)
                 {
                     rst.ErrorCode = (int)EErrorCode.NeedAuth;
                 }
@@ -91,7 +91,7 @@ namespace jalnoRo.ScreenModel
                     rst.ReturnData = data;
                     rst.ErrorCode = strResult.ErrorCode; ;
                 }
-                else if (strResult.ErrorCode == (int)EErrorCode.Unauthorized)
+                else if (strResult.ErrorCode == 255)
                 {
                     rst.ErrorCode = (int)EErrorCode.NeedAuth;
                 }
@@ -144,7 +144,7 @@ namespace jalnoRo.ScreenModel
                     rst.ReturnData = data;
                     rst.ErrorCode = strResult.ErrorCode;
                 }
-                else if (strResult.ErrorCode == (int)EErrorCode.Unauthorized)
+                else if (strResult.ErrorCode == 255)
                 {
                     rst.ErrorCode = (int)EErrorCode.NeedAuth;
                 }
@@ -197,7 +197,7 @@ namespace jalnoRo.ScreenModel
                     rst.ReturnData = data;
                     rst.ErrorCode = strResult.ErrorCode;
                 }
-                else if (strResult.ErrorCode == (int)EErrorCode.Unauthorized)
+                else if (strResult.ErrorCode == 255)
                 {
                     rst.ErrorCode = (int)EErrorCode.NeedAuth;
                 }
@@ -302,7 +302,7 @@ namespace jalnoRo.ScreenModel
                     }
                     return rst;
                 }
-                else if (strResult.ErrorCode == (int)EErrorCode.Unauthorized)
+                else if (strResult.ErrorCode == 255)
                 {
                     rst.RtnCode = EErrorCode.NeedAuth;
                 }
@@ -393,7 +393,7 @@ namespace jalnoRo.ScreenModel
                     }
                     return rst;
                 }
-                else if (strResult.ErrorCode == (int)EErrorCode.Unauthorized)
+                else if (strResult.ErrorCode == 255)
                 {
                     rst.RtnCode = EErrorCode.NeedAuth;
                 }
@@ -473,7 +473,7 @@ namespace jalnoRo.ScreenModel
                     }
                     return rst;
                 }
-                else if (strResult.ErrorCode == (int)EErrorCode.Unauthorized)
+                else if (strResult.ErrorCode == 255)
                 {
                     rst.RtnCode = EErrorCode.NeedAuth;
                 }
@@ -566,7 +566,7 @@ namespace jalnoRo.ScreenModel
                         }
                         return rst;
                     }
-                    else if (strResult.ErrorCode == (int)EErrorCode.Unauthorized)
+                    else if (strResult.ErrorCode == 255)
                     {
                         rst.RtnCode = EErrorCode.NeedAuth;
                     }
@@ -620,7 +620,7 @@ namespace jalnoRo.ScreenModel
                     rst.ReturnData = SerializerHelper.DeserializeToObject<CzGetTaskProgressResponseData>(strResult.ReturnData);
                     rst.ErrorCode = strResult.ErrorCode; ;
                 }
-                else if (strResult.ErrorCode == (int)EErrorCode.Unauthorized)
+                else if (strResult.ErrorCode == 255)
                 {
                     rst.ErrorCode = (int)EErrorCode.NeedAuth;
                 }
@@ -668,7 +668,7 @@ namespace jalnoRo.ScreenModel
                     rst.ReturnData = SerializerHelper.DeserializeToObject<CzWarningConfig>(strResult.ReturnData);
                     rst.ErrorCode = (int)EErrorCode.Success;
                 }
-                else if (strResult.ErrorCode == (int)EErrorCode.Unauthorized)
+                else if (strResult.ErrorCode == 255)
                 {
                     rst.ErrorCode = (int)EErrorCode.NeedAuth;
                 }

@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using static jalnoRo.Common.EnumFiles;
+using jalnoRo.Common.EnumFiles;
 
 namespace zalbeNia.PopWindow {
 	/// <summary>

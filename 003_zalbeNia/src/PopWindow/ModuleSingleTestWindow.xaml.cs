@@ -4,7 +4,7 @@ using zalbeNia.Common;
 using zalbeNia.ViewModel;
 using System.Windows;
 using System.Windows.Controls;
-using static jalnoRo.Common.EnumFiles;
+using jalnoRo.Common.EnumFiles;
 
 namespace zalbeNia.PopWindow {
 	/// <summary>

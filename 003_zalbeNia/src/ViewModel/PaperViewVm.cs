@@ -4,7 +4,6 @@ using jalnoRo.ScreenModel.Models;
 using zalbeNia.Common;
 using zalbeNia.ViewModel.Dtos;
 using zalbeNia.ViewModel.MainVM;
-using Org.BouncyCastle.Ocsp;
 using System;
 using System.Collections.ObjectModel;
 using System.IO;

@@ -17,5 +17,9 @@ namespace jalnoRo.Common.EnumFiles
         /// Hub異常
         /// </summary>
         Hub = 3,
+        // 别名与新增
+        MainSystem = SendCard,
+        Warning = 4,
+        Error = 5
     }
 }

@@ -16,6 +16,7 @@ namespace jalnoRo.Common.EnumFiles
         /// <summary>
         /// 排程
         /// </summary>
-        Schedule = 3
+        Schedule = 3,
+        AutoSense = Auto
     }
 }

@@ -11,6 +11,10 @@ namespace jalnoRo.Common.EnumFiles
         DownLeft = 7,
         DownRight = 8,
         DownInside = 9,
+        /// <summary>
+        /// 全部方向
+        /// </summary>
+        All = 10
     }
 
     public enum EDirectionIdx

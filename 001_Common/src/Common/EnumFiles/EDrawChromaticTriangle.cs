@@ -12,6 +12,8 @@ namespace jalnoRo.Common.EnumFiles
         /// <summary>
         /// 目標色度
         /// </summary>
-        Target = 2
+        Target = 2,
+        Ori = Original,
+        Tar = Target
     }
 }

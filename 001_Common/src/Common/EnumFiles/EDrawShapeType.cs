@@ -28,6 +28,9 @@ namespace jalnoRo.Common.EnumFiles
         /// <summary>
         /// 箭頭
         /// </summary>
-        Arrow = 6
+        Arrow = 6,
+        Beeline = Line,
+        Dash = DashLine,
+        Rect = Rectangle
     }
 }

@@ -44,6 +44,16 @@ namespace jalnoRo.Common.EnumFiles
         /// <summary>
         /// 清除Dvi
         /// </summary>
-        ClearDvi = 10
+        ClearDvi = 10,
+        RowAdd = AddDviRow,
+        ColumnAdd = AddDviCol,
+        RowRemove = RemoveDviRow,
+        ColumnRemove = RemoveDviCol,
+        Single = ChangeToSingle,
+        AddLduLink = BindLdu,
+        UnBinding = UnBindLdu,
+        RemoveLdu = DeleteLdu,
+        AddLdu = NewLdu,
+        Clear = ClearDvi
     }
 }

@@ -120,6 +120,237 @@ namespace jalnoRo.Common.EnumFiles
         /// <summary>
         /// 登入失敗
         /// </summary>
-        KRaLoginFail = 28
+        KRaLoginFail = 28,
+        /// <summary>
+        /// 使用者取消
+        /// </summary>
+        TaskCancelByUser = 29,
+        EC_Cancel = TaskCancelByUser,
+        用户取消操作 = TaskCancelByUser,
+        cancelConnect = TaskCancelByUser,
+        CancelGetComponentStateCode = TaskCancelByUser,
+        /// <summary>
+        /// 檔案上傳失敗
+        /// </summary>
+        FileUpLoadFail = 30,
+        UploadFailed = FileUpLoadFail,
+        /// <summary>
+        /// 檔案複製失敗
+        /// </summary>
+        CzErr_FileCopy = 31,
+        TileServerFileCopyFailed = CzErr_FileCopy,
+        /// <summary>
+        /// 未選擇
+        /// </summary>
+        CzErr_NoSelect = 32,
+        ModuleSelectError = CzErr_NoSelect,
+        NotSelectObject = CzErr_NoSelect,
+        DataGridNoItemSelectCode = CzErr_NoSelect,
+        SelectionError = CzErr_NoSelect,
+        /// <summary>
+        /// 檔案打包失敗
+        /// </summary>
+        CzErr_ZipFile = 33,
+        ModuleFileTarError = CzErr_ZipFile,
+        FAILED_WORKPLACE_ERROR = CzErr_ZipFile,
+        /// <summary>
+        /// 未能執行（無可操作的項目）
+        /// </summary>
+        FAILED_LOGIN_TIMEOUT_DO = 34,
+        /// <summary>
+        /// 等待逾時
+        /// </summary>
+        DO_WHILE_TIMEOUT_ERR = 35,
+        /// <summary>
+        /// 無可用的遠端服務
+        /// </summary>
+        NO_CAN_USE_REMOTE_SERVER = 36,
+        AssistServiceAllOffLine = NO_CAN_USE_REMOTE_SERVER,
+        /// <summary>
+        /// 專案與屏幕不符
+        /// </summary>
+        PROJECT_NOT_MATCH = 37,
+        /// <summary>
+        /// 等待伺服器資料
+        /// </summary>
+        WAIT_SERVER_DATA = 38,
+        /// <summary>
+        /// 設備已鎖定
+        /// </summary>
+        DEV_LOCK_ED = 39,
+        /// <summary>
+        /// 設備回傳的Key失效（原始碼255，JalnoRoHttpCode.KTokenInvalidate）
+        /// </summary>
+        First = 255,
+        OtherError = First,
+        // 成功（各处的名称；设备原始码0）
+        Succ = Success,
+        Ok = Success,
+        OK = Success,
+        EC_OK = Success,
+        ConfirmSuccess = Success,
+        成功 = Success,
+        ERROR_SUCCESS = Success,
+        jalnoro_sys_success = Success,
+        SUCCESS = Success,
+        EErrorCode_NONE = Success,
+        NoError = Success,
+        NotError = Success,
+        ErrorSuccess = Success,
+        NULL = Success,
+        None = Success,
+        none = Success,
+        NONE = Success,
+        success = Success,
+        Sys_Success = Success,
+        CMERR_None = Success,
+        // 未知的錯誤
+        UNKNOWN_ERROR = Default,
+        Unknown = Default,
+        // 發生例外
+        未知异常 = Exception,
+        UnknowError = Exception,
+        UnknownError = Exception,
+        UnknownMagerError = Exception,
+        MagerRamsIdWrong = Exception,
+        OtherException = Exception,
+        ConfigMagerHttpFail = Exception,
+        jalnoro_sys_error_exception = Exception,
+        ProgramError = Exception,
+        EC_Error = Exception,
+        ExceptionError = Exception,
+        errorException = Exception,
+        EErrorCode_ThrowException = Exception,
+        LocalException = Exception,
+        LocalError = Exception,
+        Comm_LocalErr = Exception,
+        SystemError = Exception,
+        // 失敗
+        Fail = Failure,
+        Failed = Failure,
+        ConfirmError = Failure,
+        处理失败 = Failure,
+        RequestFail = Failure,
+        RequestError = Failure,
+        OtherFailed = Failure,
+        RetryRequest = Failure,
+        OpfailScreenDevCmd = Failure,
+        OpfailDevtelUpgrade = Failure,
+        GenericFailure = Failure,
+        ErrorFailed = Failure,
+        jalnoro_sys_error_fail = Failure,
+        CMERR_Common = Failure,
+        Error = Failure,
+        RemoteScreenError = Failure,
+        modbus = Failure,
+        // 資料不存在
+        没有找到上传的文件 = DataNotExists,
+        jalnoro_sys_error_not_find = DataNotExists,
+        ProjectRscNoExistError = DataNotExists,
+        // 回傳資料格式不正確
+        NetworkDataSerializExcept = ArgFormatErr,
+        ResultSerializerFail = ArgFormatErr,
+        HttpResultTransferError = ArgFormatErr,
+        JsonInvalide = ArgFormatErr,
+        DeserializationFail = ArgFormatErr,
+        ParseResponseFail = ArgFormatErr,
+        DataError = ArgFormatErr,
+        EC_NOT_TYPE = ArgFormatErr,
+        DataFormatError = ArgFormatErr,
+        ServerClientJsonFormatErr = ArgFormatErr,
+        // 輸入參數不正確
+        InvalidParam = InputError,
+        InputParamError = InputError,
+        ErrParams = InputError,
+        ParamsInvalid = InputError,
+        Error_FormDataInvalid = InputError,
+        FAILED_LOGIN_INPUT_INVALID = InputError,
+        CzErr_InputIsNull = InputError,
+        INPUT_REQIRED = InputError,
+        errorNotEnoughData = InputError,
+        emptyTelephone = InputError,
+        MagerIpIsEmpty = InputError,
+        LduIpError = InputError,
+        // 通訊失敗（HTTP請求未成功）
+        NetworkOperationFailed = CommunicateFail,
+        NetworkError = CommunicateFail,
+        EC_Connect_Error = CommunicateFail,
+        EC_Send_Error = CommunicateFail,
+        LoseConnection = CommunicateFail,
+        EventProcessTimeout = CommunicateFail,
+        ConnectFail = CommunicateFail,
+        ConnectionFail = CommunicateFail,
+        无法连接到屏幕 = CommunicateFail,
+        连接超时 = CommunicateFail,
+        Timeout = CommunicateFail,
+        HttpReqError = CommunicateFail,
+        UrlFail = CommunicateFail,
+        NetError = CommunicateFail,
+        RequestApiFailed = CommunicateFail,
+        HttpIoFailed = CommunicateFail,
+        HTTP_TORN_DOWN = CommunicateFail,
+        errorDoConnect = CommunicateFail,
+        // 查無資料（含找不到屏幕）
+        NoScreen = NoData,
+        NotFoundSign = NoData,
+        NoMatchSign = NoData,
+        MagerRamsIdIllegal = NoData,
+        KeyNotExistInCache = NoData,
+        InvalidScreenSetting = NoData,
+        EC_NOT_FIND = NoData,
+        ScreenNotExistError = NoData,
+        MagerRamsResultEmpty = NoData,
+        ERROR_NO_SETUP_INFO = NoData,
+        SignNotFind = NoData,
+        HasNoScreen = NoData,
+        EErrorCode_NotSignScreen = NoData,
+        CollectionIsEmpty = NoData,
+        DataNotAvailable = NoData,
+        ExHistoryFileNoData = NoData,
+        FetchDataEmpty = NoData,
+        FAILED_NO_DATA = NoData,
+        NoBackupFile = NoData,
+        emptyScreenInfo = NoData,
+        noUserEngineer = NoData,
+        // 讀取檔案格式錯誤
+        FILE_BROKEN = ReadFormatFail,
+        ReadJsonFileErr = ReadFormatFail,
+        // 帳號失敗（取不到Key／登入失敗）
+        DtvRequestIllegal = AccountFail,
+        AuthFail = AccountFail,
+        AuthError = AccountFail,
+        AuthGetFail = AccountFail,
+        AuthenticationFailed = AccountFail,
+        HTTPAuthError = AccountFail,
+        HttpTokenError = AccountFail,
+        EC_NO_AUTH = AccountFail,
+        无法登录屏幕 = AccountFail,
+        AccountOrPasswordInvalid = AccountFail,
+        ACC_NOT_MATCH = AccountFail,
+        CloudNoAuth = AccountFail,
+        // TOKEN失效（ParseReposoneContent 對設備255回傳的值）
+        EC_AUTHERR = TokenInvalid,
+        TokenInvalide = TokenInvalid,
+        UserHasLoggedOutOrExpired = TokenInvalid,
+        MagerRamsTokenInvalid = TokenInvalid,
+        TokenExpired = TokenInvalid,
+        未授权 = TokenInvalid,
+        TokenerrorOrTimeout = TokenInvalid,
+        Unauthorized = TokenInvalid,
+        NeedAuth = TokenInvalid,
+        HttpTokenExpired = TokenInvalid,
+        CloudTokenInvalid = TokenInvalid,
+        // 密碼不吻合
+        errorPasswordDifferent = PasswordNotMatch,
+        // 已存在
+        jalnoro_sys_error_already_exist = KDuplicate,
+        LduExist = KDuplicate,
+        // 系統繁忙
+        SYSTEM_BUSY = KSystemBusy,
+        Comm_ScreenBusy = KSystemBusy,
+        // 密碼規則錯誤
+        errorPasswordStandardIncorrect = PasswordRuleFail,
+        // 遠端協助登入失敗
+        EC_NOT_ASSIST = KRaLoginFail
     }
 }

@@ -37,5 +37,12 @@ namespace jalnoRo.Common.EnumFiles
         /// 進行中
         /// </summary>
         OnGoing = 8,
+        NORMAL = Normal,
+        EErrorStatus_正常 = Normal,
+        RISK = Warn,
+        ERROR = Error,
+        OFFLINE = Offline,
+        Disconnected = Offline,
+        EErrorStatus_显示屏没打开 = Offline
     }
 }

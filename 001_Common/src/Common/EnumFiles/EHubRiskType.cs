@@ -21,5 +21,16 @@ namespace jalnoRo.Common.EnumFiles
         VoltageCritical = 8,
         FanDisconect = 9,
         FanStatusError = 10,
+        // 風險提示（Hub 警告位）
+        Hub_Risk_LargerBandwidth = 11,
+        Hub_Risk_ZeroDetectIC = 12,
+        Hub_Risk_LossDetectIc = 13,
+        Hub_Risk_LessOutFrq = 14,
+        Hub_Risk_SameCfgC = 15,
+        Hub_Risk_SameCTemp = 16,
+        Hub_Risk_LessPowerCable = 17,
+        Hub_Risk_TempSenorErr = 18,
+        Hub_Risk_TocErr = 19,
+        Hub_Risk_DetectIc_TooMore = 20
     }
 }

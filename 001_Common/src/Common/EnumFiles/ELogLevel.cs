@@ -17,5 +17,12 @@ namespace jalnoRo.Common.EnumFiles
         /// </summary>
         [Description("Error")]
         Error = 3,
+        /// <summary>
+        /// 正常
+        /// </summary>
+        [Description("Normal")]
+        Normal = 1,
+        [Description("Normal")]
+        Info = Normal
     }
 }

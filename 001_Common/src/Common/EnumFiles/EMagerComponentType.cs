@@ -10,6 +10,27 @@ namespace jalnoRo.Common.EnumFiles
         [Description("Fan")]
         Fan = 2,
         [Description("Module")]
-        Module = 3
+        Module = 3,
+        // 别名：各调用处的名称（同一元件同一值）
+        [Description("Hub")]
+        HUB = Hub,
+        [Description("Hub")]
+        Tiler = Hub,
+        [Description("Hub")]
+        EHubType = Hub,
+        [Description("Hub")]
+        HT_MagerPro = Hub,
+        [Description("Fan")]
+        FAN = Fan,
+        [Description("Fan")]
+        Fanner = Fan,
+        [Description("Fan")]
+        Egramer = Fan,
+        [Description("Fan")]
+        EFanType = Fan,
+        [Description("Module")]
+        MODULE = Module,
+        [Description("Module")]
+        ModuleStatusCheck = Module
     }
 }

@@ -21,5 +21,12 @@ namespace jalnoRo.Common.EnumFiles
         /// VMS機
         /// </summary>
         VMS = 3,
+        /// <summary>
+        /// 模組排列方式
+        /// </summary>
+        MODULE_LINE = 4,
+        MODULE_VH = 5,
+        MODULE_L = 6,
+        CIRCLE = 7
     }
 }

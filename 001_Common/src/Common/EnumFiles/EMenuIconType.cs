@@ -40,6 +40,15 @@ namespace jalnoRo.Common.EnumFiles
         /// <summary>
         /// 使用者
         /// </summary>
-        User = 8
+        User = 8,
+        Home = 9,
+        ForReps = 10,
+        ForMaintain = 11,
+        ForCheckServer = 12,
+        Menu_OperationOverview = 13,
+        Menu_Check = 14,
+        Menu_Report = 15,
+        Menu_SettingSup = 16,
+        Menu_PortMangement = 17
     }
 }

@@ -84,6 +84,33 @@ namespace jalnoRo.Common.EnumFiles
         /// <summary>
         /// 輸入的項目超過國界
         /// </summary>
-        MsgText_1017 = 1017
+        MsgText_1017 = 1017,
+        EMessageCode_22 = 22,
+        EMessageCode_23 = 23,
+        ARE_U_SURE = 1018,
+        Code_4030_修改成功 = 1019,
+        DataNoStoreConfirm = 1020,
+        DeleteLdu = 1021,
+        DisConnectConfirm = 1022,
+        EMessageCode_CheckUpdataNow = 1023,
+        EMessageCode_LastUpdate = 1024,
+        EMessageCode_NewScreen = 1025,
+        EMessageCode_SeriverSlow = 1026,
+        EMessageCode_Success = 1027,
+        ExitWithoutClone = 1028,
+        FinishConnectConfirm = 1029,
+        InfoClearLogs = 1030,
+        Info_SETTING_SUCCESS = 1031,
+        IsDelProject = 1032,
+        ModifyQuestion = 1033,
+        ModuleCorrectSuccess = 1034,
+        ModuleRebootSuccess = 1035,
+        NewProjectSuccess = 1036,
+        OPERATED_SUCCESSFULLY = 1037,
+        OperationSuccess = 1038,
+        RebootSuccess = 1039,
+        SUCCESS = 1040,
+        Success = 1041,
+        SureToDelete = 1042
     }
 }

@@ -20,6 +20,15 @@ namespace jalnoRo.Common.EnumFiles
         /// <summary>
         /// 刪除
         /// </summary>
-        Delete = 3
+        Delete = 3,
+        Look = View,
+        Add = New,
+        add = New,
+        Modify = Edit,
+        delete = Delete,
+        /// <summary>
+        /// 查詢
+        /// </summary>
+        Search = 4
     }
 }

@@ -12,6 +12,16 @@ namespace jalnoRo.Common.EnumFiles
         /// <summary>
         /// 匯出中
         /// </summary>
-        Exporting = 1
+        Exporting = 1,
+        EPendingCode_Loading = Loading,
+        Setting = 2,
+        Querying = 3,
+        InThread = 4,
+        LoadingTemplate = 5,
+        ModuleCorrecting = 6,
+        ModuleRebooting = 7,
+        Canceling = 8,
+        ScheduleWaiting = 9,
+        Wait = 10
     }
 }

@@ -17,5 +17,9 @@ namespace jalnoRo.Common.EnumFiles
         /// 外部更新工具(Ver 1後取代Mager)
         /// </summary>
         UpdateTool = 3,
+        SwSign = Mager,
+        tool = Mager,
+        UpgradeTool = UpdateTool,
+        toolUpgrade = UpdateTool
     }
 }

@@ -16,6 +16,8 @@ namespace jalnoRo.Common.EnumFiles
         /// <summary>
         /// 更新工具
         /// </summary>
-        UpdateTool = 2
+        UpdateTool = 2,
+        Nothing = None,
+        Tool = SoftwareUpdate
     }
 }

@@ -17,5 +17,7 @@ namespace jalnoRo.Common.EnumFiles
         /// Oled韌體升級
         /// </summary>
         OledUpgrade = 3,
+        MainSys = SystemUpgrade,
+        OledFile = OledUpgrade
     }
 }

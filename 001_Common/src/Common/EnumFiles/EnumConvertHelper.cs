@@ -1,9 +1,9 @@
 using System;
 using System.Reflection;
 
-namespace jalnoRo.Common.EnumFiles
+namespace jalnoRo.Common
 {
-    public static class EnumConvertHelper
+    public static partial class EnumConvertHelper
     {
         public static string GetDescription(this Enum val)
         {

@@ -37,5 +37,10 @@ namespace jalnoRo.Common
         {
             logger.Error(ex, ex?.Message);
         }
+
+        public static void Info(string msg)
+        {
+            logger.Info(msg);
+        }
     }
 }

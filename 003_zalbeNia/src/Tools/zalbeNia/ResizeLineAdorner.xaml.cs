@@ -1,4 +1,3 @@
-using Microsoft.Xaml.Behaviors.Media;
 using Panuon.WPF;
 using RichCanvas;
 using System.Windows;

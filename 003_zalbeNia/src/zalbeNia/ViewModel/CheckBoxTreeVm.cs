@@ -35,7 +35,7 @@ namespace zalbeNia.ViewModel.ControlVM
             this.Children = new List<CheckBoxTreeVm>();
         }
 
-        public void AppendChildNode(CheckBoxTreeVm children, System.Nullable<bool> isChecked)
+        public void AppendChildNode(CheckBoxTreeVm children, System.Nullable<bool> isChecked = null)
         {
             this.Children.Add(children);
             children.Parent = this;

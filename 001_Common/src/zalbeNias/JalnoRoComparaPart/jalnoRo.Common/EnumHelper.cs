@@ -4,7 +4,7 @@ using System.Reflection;
 
 namespace jalnoRo.Common
 {
-    public static class EnumConvertHelper
+    public static partial class EnumConvertHelper
     {
         public static string GetEnumDescription(Type type, object enumValue)
         {
@@ -153,6 +153,14 @@ namespace jalnoRo.Common
 
             }
             return cmdStr;
+        }
+
+        /// <summary>
+        /// 以整数值表示的请求取得命令字符串
+        /// </summary>
+        public static string ToCmdStr(this int cmdType)
+        {
+            return ((EnumFiles.EMagerRequest)cmdType).ToCmdStr();
         }
 
         public static string ToFileStr(this EnumFiles.EMagerFile fileType)

@@ -28,6 +28,7 @@ using zalbeNia.UserControls.RemoteAssist;
 
 namespace zalbeNia.ViewModel
 {
+    using NewStruct = zalbeNia.UserControls.Maintain.NewStruct;
     public class MainMenuVm : ViewModelBase
     {
         private const int MENU_OVERVIEW = 1011;

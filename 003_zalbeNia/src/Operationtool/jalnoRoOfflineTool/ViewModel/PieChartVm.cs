@@ -4,7 +4,6 @@ using jalnoRo.ScreenModel.Models;
 using zalbeNia.Common;
 using zalbeNia.UserControls.Components;
 using zalbeNia.ViewModel.Dtos;
-using NSystem.Data.MoonPdf.Wpf;
 using RichCanvas.Wpf.DrawDataModel;
 using System;
 using System.Collections.Generic;

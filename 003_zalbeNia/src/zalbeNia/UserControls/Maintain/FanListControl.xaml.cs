@@ -7,7 +7,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 
 using jalnoRo.Common.EnumFiles;
-using jalnoRo.ScreenModel.MainHttpMethod;
+using jalnoRo.ScreenModel;
 
 using zalbeNia.Common;
 using zalbeNia.ViewModel;

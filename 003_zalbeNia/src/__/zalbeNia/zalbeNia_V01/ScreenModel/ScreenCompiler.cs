@@ -1,3 +1,4 @@
+using jalnoRo.Common;
 using jalnoRo.Common.EnumFiles;
 using jalnoRo.Common.weData;
 using jalnoRo.ScreenModel;

@@ -7,7 +7,6 @@ using zalbeNia.ViewModel;
 using zalbeNia.ViewModel.ControlVM;
 using zalbeNia.ViewModel.Dtos;
 using zalbeNia.ViewModel.PageVM;
-using System.Data.Entity;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;

@@ -5,7 +5,6 @@ using zalbeNia.UserControls.Components;
 using zalbeNia.ViewModel;
 using zalbeNia.ViewModel.ControlVM;
 using zalbeNia.ViewModel.Dtos;
-using System.Data.Entity;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;

@@ -2,6 +2,7 @@ using zalbeNia.UserControls.Components;
 using System;
 using System.Collections.ObjectModel;
 using System.Windows;
+using jalnoRo.Common;
 using jalnoRo.Common.EnumFiles;
 using jalnoRo;
 using jalnoRo.ScreenModel;

@@ -1,0 +1,13 @@
+namespace jalnoRo.Common.EnumFiles
+{
+	/// <summary>
+	/// 通訊狀態
+	/// </summary>
+	public enum ECommunicationCode
+	{
+        /// <summary>
+        /// 未知
+        /// </summary>
+        Unknown = 0
+    }
+}

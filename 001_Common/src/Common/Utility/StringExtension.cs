@@ -1,0 +1,13 @@
+namespace jalnoRo.Common
+{
+    public static class StringExtension
+    {
+        /// <summary>
+        /// JSON反序列化为对象（空或无效时返回默认值）
+        /// </summary>
+        public static T DeserializeToObject<T>(this string str)
+        {
+            return SerializerHelper.DeserializeToObject<T>(str);
+        }
+    }
+}

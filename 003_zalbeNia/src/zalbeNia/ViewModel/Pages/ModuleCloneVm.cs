@@ -1,0 +1,178 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using jalnoRo.Common.EnumFiles;
+using jalnoRo.ScreenModel;
+using jalnoRo.ScreenModel.Models;
+using jalnoRo.ScreenModel.Models.HttpUtilities;
+using zalbeNia.Common;
+using zalbeNia.ViewModel.ControlVM;
+
+namespace zalbeNia.ViewModel
+{
+    /// <summary>
+    /// 模块克隆
+    /// </summary>
+    public class ModuleCloneVm : ViewModelBase
+    {
+        private string _title;
+        public string Title
+        {
+            get { return _title; }
+            set
+            {
+                _title = value;
+                OnPropertyChanged("Title");
+            }
+        }
+
+        private ObservableCollection<CmbBindingModel> _srcList;
+        public ObservableCollection<CmbBindingModel> SrcList
+        {
+            get { return _srcList; }
+            set
+            {
+                _srcList = value;
+                OnPropertyChanged("SrcList");
+            }
+        }
+        private CmbBindingModel _selectSrc;
+        public CmbBindingModel SrcModule
+        {
+            get { return _selectSrc; }
+            set
+            {
+                _selectSrc = value;
+                OnPropertyChanged("SrcModule");
+            }
+        }
+        public PopupTreeVm DstTree { get; set; }
+
+        private ObservableCollection<CmbBindingModel> _fileTypeList;
+        public ObservableCollection<CmbBindingModel> FileTypeList
+        {
+            get { return _fileTypeList; }
+            set
+            {
+                _fileTypeList = value;
+                OnPropertyChanged("FileTypeList");
+            }
+        }
+
+        /// <summary>
+        /// 拷贝任务编号
+        /// </summary>
+        public long CloneTaskId { get; set; }
+
+        /// <summary>
+        /// 拷贝任务执行率
+        /// </summary>
+        public int CloneRate { get; set; }
+
+        public ModuleCloneVm()
+        {
+            Title = ResourceHelper.GetString("Key_模块克隆");
+            SrcList = new ObservableCollection<CmbBindingModel>();
+            FileTypeList = new ObservableCollection<CmbBindingModel>();
+            DstTree = new PopupTreeVm();
+            DstTree.IsTile = true;
+            CloneTaskId = 0;
+        }
+
+        /// <summary>
+        /// 加载设置项
+        /// </summary>
+        public void InitOptions()
+        {
+            FileTypeList.Clear();
+            string[] keys = { "Key_CPU", "Key_FPGA", "Key_GAM", "Key_CFG", "Key_DRV", "Key_BRI", "Key_MOD", "Key_STA", "Key_PIX", "Key_IFO", "Key_ALL" };
+            for (int i = 0; i < keys.Length; i++)
+            {
+                FileTypeList.Add(new CmbBindingModel { DisplayName = ResourceHelper.GetString(keys[i]), OptionValue = i + 1 });
+            }
+            FileTypeList.Add(new CmbBindingModel { DisplayName = ResourceHelper.GetString("Key_ORG"), OptionValue = 15 });
+            FileTypeList.Add(new CmbBindingModel { DisplayName = ResourceHelper.GetString("Key_DST"), OptionValue = 16 });
+            InitCmpTrees();
+        }
+
+        /// <summary>
+        /// 加载模块树形图
+        /// </summary>
+        public void InitCmpTrees()
+        {
+            SrcList.Clear();
+            DstTree.TreeData.Clear();
+            DstTree.SelectedNodeList.Clear();
+            var allNode = new CheckBoxTreeVm("ALL");
+            allNode.Level = 0;
+            int lastPort = -1;
+            CheckBoxTreeVm portNode = new CheckBoxTreeVm();
+            foreach (var tile in MagerScreenManage.Instance.GetCurrentScreenInfo().ModuleInfoList.OrderBy(x => x.Port).ThenBy(x => x.TileGlobalNum).ToList())
+            {
+                if (lastPort != tile.Port)
+                {
+                    if (lastPort >= 0)
+                    {
+                        portNode = new CheckBoxTreeVm();
+                    }
+                    lastPort = tile.Port;
+                    portNode.Port = tile.Port;
+                    portNode.Level = 1;
+                    portNode.NodeName = string.Format("Port{0}", tile.Port);
+                    allNode.AppendChildNode(portNode, false);
+                }
+                var tileNode = new CheckBoxTreeVm(string.Format("Module {0}", tile.Position));
+                tileNode.Port = tile.Port;
+                tileNode.HubId = tile.HubId;
+                tileNode.Id = tile.TileNum;
+                tileNode.IsLeaf = true;
+                tileNode.Level = 2;
+                tileNode.IsChecked = false;
+                SrcList.Add(new CmbBindingModel
+                {
+                    DisplayName = tileNode.NodeName,
+                    OptionValue = new CzTilePos { Port = tile.Port, HubId = tile.HubId, TileNum = tile.TileNum }
+                });
+                portNode.AppendChildNode(tileNode, tileNode.IsChecked);
+            }
+            DstTree.TreeData.Add(allNode);
+        }
+
+        #region 任务执行功能
+        public EErrorCode DoClone()
+        {
+            EErrorCode errorCode = EErrorCode.Success;
+            int fileType = 0;
+            foreach (var item in FileTypeList)
+            {
+                if (item.IsChosed)
+                {
+                    int optionValue = (int)item.OptionValue;
+                    if (optionValue > 0 && optionValue <= 32)
+                    {
+                        fileType = fileType | (1 << (optionValue - 1));
+                    }
+                }
+            }
+            if (fileType == 0 || SrcModule == null || DstTree.SelectedNodeList.Count < 1)
+            {
+                return EErrorCode.Error_FormDataInvalid;
+            }
+            JalnoRoTileCloneParam param = new JalnoRoTileCloneParam();
+            param.FileType = fileType;
+            param.SourceTile = SrcModule.OptionValue as CzTilePos;
+            param.DestinateTiles = DstTree.SelectedNodeList.Select(t => t.OptionValue as CzTilePos).ToList();
+            var taskResultTask = MainHttpMethod.Instance.DoTileClone(param);
+            taskResultTask.Wait();
+            var taskResult = taskResultTask.Result;
+            errorCode = (EErrorCode)(taskResult.ErrorCode);
+            if (errorCode == EErrorCode.Success)
+            {
+                CloneTaskId = taskResult.ReturnData.TaskId;
+                CloneRate = taskResult.ReturnData.Progress;
+            }
+            return errorCode;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,130 @@
+using System;
+using System.Net;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using jalnoRo.Common.EnumFiles;
+using jalnoRo.ScreenModel;
+using jalnoRo.ScreenModel.Models;
+using Newtonsoft.Json;
+using Xunit;
+
+namespace jalnoRo.Tests
+{
+    /// <summary>
+    /// Rules every device request rests on: a key the device no longer knows (255) is dropped and the next
+    /// request logs in again; failed requests are retried; a request that times out reads as "device rebooting".
+    /// </summary>
+    public class HttpCoreTests : DeviceTestBase
+    {
+        /// <summary>A loopback server whose n-th reply (1-based) is given by the test; null = HTTP 500.</summary>
+        private static IDisposable Serve(Func<int, string> reply, out string url)
+        {
+            url = StandInHost.FreeUrl();
+            HttpListener listener = new HttpListener();
+            listener.Prefixes.Add(url + "/");
+            listener.Start();
+            int calls = 0;
+            Task.Run(async () =>
+            {
+                while (listener.IsListening)
+                {
+                    HttpListenerContext ctx;
+                    try { ctx = await listener.GetContextAsync(); }
+                    catch (Exception) { return; }
+                    _ = Task.Run(() =>
+                    {
+                        try
+                        {
+                            string body = reply(Interlocked.Increment(ref calls));
+                            if (body == null)
+                            {
+                                ctx.Response.StatusCode = 500;
+                            }
+                            else
+                            {
+                                byte[] data = Encoding.UTF8.GetBytes(body);
+                                ctx.Response.ContentType = "application/json";
+                                ctx.Response.OutputStream.Write(data, 0, data.Length);
+                            }
+                            ctx.Response.Close();
+                        }
+                        catch (Exception) { }
+                    });
+                }
+            });
+            return listener;
+        }
+
+        private static string Envelope(int code, object data)
+        {
+            return JsonConvert.SerializeObject(new { ErrorCode = code, ReturnData = JsonConvert.SerializeObject(data) });
+        }
+
+        [Fact]
+        public async Task ExpiredKey_IsDroppedAndTheNextRequestLogsInAgain()
+        {
+            var first = await Mh.GetBrightnessData(Sign);
+            Assert.Equal(0, first.ErrorCode);
+            string oldKey = Con.ApiToken;
+
+            Device.ExpireKeys();
+            var expired = await Mh.GetBrightnessData(Sign);
+            Assert.Equal((int)EErrorCode.Unauthorized, expired.ErrorCode);
+
+            var again = await Mh.GetBrightnessData(Sign);
+            Assert.Equal(0, again.ErrorCode);
+            Assert.NotNull(again.ReturnData);
+            Assert.NotEqual(oldKey, Con.ApiToken);
+        }
+
+        [Fact]
+        public async Task Login_RetriesFailedRequests_AndAKeyThatCannotBeHadThrowsAuth()
+        {
+            int logins = 0;
+            using (Serve(n => { logins = n; return n < 3 ? null : Envelope(0, new { Token = "abc" }); }, out string url))
+            {
+                var rst = await Mh.AccountLogin(url, "admin", "", "pwd");
+                Assert.Equal(0, rst.ErrorCode);
+                Assert.Equal("abc", rst.ReturnData.Token);
+                Assert.Equal(3, logins);
+            }
+
+            using (Serve(n => Envelope(1, null), out string url))
+            {
+                CzConnectInfo con = new CzConnectInfo(1);
+                Uri uri = new Uri(url);
+                con.SetConnection(uri.Host, uri.Port);
+                Assert.Throws<JalnoRoAuthException>(() => con.ApiToken);
+            }
+        }
+
+        [Fact]
+        public async Task SystemReset_ThatTimesOutIsReadAsARebootAndGivesTheNewKey()
+        {
+            int oldOT = Mh.longOT;
+            Mh.longOT = 1;
+            try
+            {
+                // 1st request = systemReset: the device does not answer in time; then it accepts the login again
+                using (Serve(n =>
+                {
+                    if (n == 1)
+                    {
+                        Thread.Sleep(3000);
+                    }
+                    return Envelope(0, new { Token = "after-reboot" });
+                }, out string url))
+                {
+                    var rst = await Mh.DoSystemReset(url, "old");
+                    Assert.Equal(EErrorCode.Success, rst.RtnCode);
+                    Assert.Equal("after-reboot", rst.Token);
+                }
+            }
+            finally
+            {
+                Mh.longOT = oldOT;
+            }
+        }
+    }
+}
