@@ -1,11 +1,8 @@
 using jalnoRo.Common;
 using jalnoRo.Common.EnumFiles;
 using jalnoRo.ScreenModel;
-using jalnoRo.ScreenModel.Models.EUMs;
 using jalnoRo.ScreenModel.Models.HttpUtilities;
 using jalnoRo.ScreenModel.Models.JsonConfigs;
-using jalnoRo.ScreenModel.Models.LEDConfigs;
-using jalnoRo.ScreenModel.Utilities.EUMs;
 using zalbeNia.Common;
 using zalbeNia.ViewModel.Dtos;
 using System;

@@ -325,7 +325,7 @@ namespace zalbeNia.ViewModel
                 config.Metadata = MetaData;
                 var str = JsonConvert.SerializeObject(config, Formatting.Indented);
                 File.WriteAllText(@"NewStruct/SendData.json", str);
-                return await MainHttpMethod.Instance.SendLayoutSetting(config, MetaData.DviSetting, resetRuntimeConfig: true);
+                return await MainHttpMethod.Instance.SendLayoutSetting(config, MetaData.DviSetting, save: true);
             }
             return new MainHttpMethod.ReqResult { ErrorCode = (int)EErrorCode.FILE_BROKEN, ErrorMsg = "No Screen Data" };
         }
@@ -651,6 +651,7 @@ namespace zalbeNia.ViewModel
         {
             DviModel = new DviSetting();
             var vm = DviModel.DataContext as DviSettingVm;
+            vm.WindowX = WindowX;
             vm.ReturnEvent += () =>
             {
                 try

@@ -48,6 +48,7 @@ namespace CloudServer
         public string Password { get; set; }
     }
 
+    /// <summary>Status: 1 appointed, 2 assigned, 3 calling, 4 operating, 5 fixed (the program's AssistStatus and its "3" query).</summary>
     public class Appointment
     {
         public string Id { get; set; }
@@ -143,7 +144,7 @@ namespace CloudServer
         public TimeSpan TokenLifetime { get; set; } = TimeSpan.FromHours(2);
         /// <summary>Address of the screen controller (ScreenDevice stand-in) the cloud screens and the assist relay point at.</summary>
         public string DeviceIp { get; set; } = "127.0.0.1";
-        public int DevicePort { get; set; } = 5090;
+        public int DevicePort { get; set; } = 8080;
 
         public List<CloudUser> Users { get; } = new List<CloudUser>();
         public List<Engineer> Engineers { get; } = new List<Engineer>();
@@ -322,9 +323,12 @@ namespace CloudServer
                         CreateTime = now.AddHours(-10 + i).ToString("yyyy-MM-dd HH:mm:ss"),
                         AppointmentTime = now.AddHours(i).ToString("yyyy-MM-dd HH:mm:ss"),
                         SignName = $"Sign {i + 1}", SignType = i % 2 == 0 ? "MagerPro" : "Mager", SignMac = $"00-11-22-33-55-0{i + 1}",
-                        SignAddr = "Street " + (i + 1), SignWidth = "256", SignHeight = "256", Status = i < 3 ? 2 : 3
+                        SignAddr = "Street " + (i + 1), SignWidth = "256", SignHeight = "256", Status = i < 2 ? 1 : i < 3 ? 2 : 3
                     });
                 }
+                // the assigned one (status 2) waits for Engineer One
+                Appointments[2].HandlerId = "2";
+                Appointments[2].ProgressUser = "Engineer One";
                 nextId = 100;
             }
             AddVersion(3, "1.0.0.0", MakeTarGz("readme.txt", "update tool 1.0.0.0"));

@@ -18,6 +18,7 @@ namespace Panuon.WPF.UI
 
         private ButtonBase _previousButton;
         private ButtonBase _nextButton;
+        private bool _turningPage;
 
         static Pagination()
         {
@@ -82,7 +83,7 @@ namespace Panuon.WPF.UI
         {
             if (CurrentPage > 1)
             {
-                CurrentPage--;
+                TurnPage(CurrentPage - 1);
             }
         }
 
@@ -90,8 +91,27 @@ namespace Panuon.WPF.UI
         {
             if (CurrentPage < TotalPage)
             {
-                CurrentPage++;
+                TurnPage(CurrentPage + 1);
             }
+        }
+
+        /// <summary>
+        /// Sets the page from a button and raises CurrentPageChanged once the binding has passed the new page on,
+        /// so that handlers reading the bound value see it.
+        /// </summary>
+        private void TurnPage(int page)
+        {
+            var oldPage = CurrentPage;
+            _turningPage = true;
+            try
+            {
+                SetCurrentValue(CurrentPageProperty, page);
+            }
+            finally
+            {
+                _turningPage = false;
+            }
+            RaiseEvent(new SelectedValueChangedRoutedEventArgs<int>(CurrentPageChangedEvent, oldPage, CurrentPage));
         }
 
         private void UpdateButtons()
@@ -110,6 +130,10 @@ namespace Panuon.WPF.UI
         {
             var pagination = (Pagination)d;
             pagination.UpdateButtons();
+            if (pagination._turningPage)
+            {
+                return;
+            }
             pagination.RaiseEvent(new SelectedValueChangedRoutedEventArgs<int>(CurrentPageChangedEvent, (int)e.OldValue, (int)e.NewValue));
         }
     }

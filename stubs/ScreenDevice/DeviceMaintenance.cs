@@ -143,14 +143,16 @@ namespace ScreenDevice
 
             On("maintenance", "systemDiagnosis", b =>
             {
-                JObject report = new JObject
-                {
-                    ["ReportId"] = nextId, ["ReportName"] = "Diagnosis " + Now(), ["ScreenName"] = system["SignName"], ["Operator"] = caller?.Account ?? "",
-                    ["StartTime"] = Now(), ["FinishTime"] = "", ["Progress"] = 0,
-                };
-                reports.Insert(0, report);
+                JObject report = new JObject();
                 JObject t = StartTask(() => FinishReport(report));
                 report["ReportId"] = t["TaskId"];
+                report["ReportName"] = "Diagnosis " + Now();
+                report["ScreenName"] = system["SignName"];
+                report["Operator"] = caller?.Account ?? "";
+                report["StartTime"] = Now();
+                report["FinishTime"] = "";
+                report["Progress"] = 0;
+                reports.Insert(0, report);
                 return new Reply(KOk, t);
             });
             On("maintenance", "getSystemDiagnosisProgress", b =>

@@ -86,6 +86,7 @@ namespace ScreenDevice
         private DateTime downUntil = DateTime.MinValue;
         private Session caller;
         private long nextId = 1;
+        private bool disposed;
 
         public DeviceOptions Options { get; }
         public string Url { get; }
@@ -134,6 +135,8 @@ namespace ScreenDevice
 
         public void Dispose()
         {
+            if (disposed) return;
+            disposed = true;
             app.StopAsync().GetAwaiter().GetResult();
             ((IDisposable)app).Dispose();
             if (Options.DataFolder == null && Directory.Exists(DataFolder)) Directory.Delete(DataFolder, true);

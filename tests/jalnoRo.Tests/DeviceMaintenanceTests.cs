@@ -292,10 +292,24 @@ namespace jalnoRo.Tests
                     Assert.Equal(100, PollToDone(() => Mh.GetModuleProgress(url, token, new JalnoRoGetProgressParam { TaskId = taskId }).Result));
                     Assert.Equal(EErrorCode.Success, Mh.DoTileReset(url, token, new JalnoRoTileResetParam { TileList = tiles }).Result);
                 }
-                string secondToken = Mh.AccountLogin(second.Url, second.Options.Account, "", second.Options.Password).Result.ReturnData.Token;
-                CzModuleBody m = Mh.GetModuleInfoList(null, null).Result.ReturnData.InfoList.First();
-                Assert.Equal(101, m.TileInfo.CpuVersion);
-                Assert.Contains(second.ControlLog, l => (string)l["EventName"] == "moduleReset");
+                Assert.Equal(101, Module(1, 1, 1).TileInfo.CpuVersion);
+                Assert.Equal(new[] { "moduleReset", "taskDone", "moduleUpgrade" }, second.ControlLog.Select(l => (string)l["EventName"]).Take(3));
+
+                // restore the first screen's backup onto the second; it restarts and the client logs in again
+                CzBrightConfig bright = Mh.GetBrightnessData().Result.ReturnData;
+                bright.Brightness = 33;
+                Mh.SetBrightness(bright);
+                string saved = Path.Combine(work, "first.tar");
+                Assert.Equal(EErrorCode.Success, Mh.DoSystemBackup(saved, CancellationToken.None, null).Result);
+                string key = Mh.AccountLogin(second.Url, second.Options.Account, "", second.Options.Password).Result.ReturnData.Token;
+                CzMainboadResetResult restored = Mh.DoSystemRestore(second.Url, key, saved).Result;
+                Assert.Equal(EErrorCode.Success, restored.RtnCode);
+                Assert.NotEqual(key, restored.Token);
+                JalnoRoSign other = new JalnoRoSign();
+                Uri uri = new Uri(second.Url);
+                other.GetScreenConnection().SetConnection(uri.Host, uri.Port);
+                other.GetScreenConnection().SetLoginInfo(second.Options.Account, second.Options.Password, restored.Token);
+                Assert.Equal(33, Mh.GetBrightnessData(other).Result.ReturnData.Brightness);
             }
         }
 

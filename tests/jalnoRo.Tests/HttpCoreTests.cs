@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using jalnoRo.Common.EnumFiles;
 using jalnoRo.ScreenModel;
 using jalnoRo.ScreenModel.Models;
+using jalnoRo.ScreenModel.Models.HttpUtilities;
 using Newtonsoft.Json;
 using Xunit;
 
@@ -97,6 +98,31 @@ namespace jalnoRo.Tests
                 con.SetConnection(uri.Host, uri.Port);
                 Assert.Throws<JalnoRoAuthException>(() => con.ApiToken);
             }
+        }
+
+        [Fact]
+        public async Task AssistSession_LogsInThroughTheReachableRelay_AndAFailedRelayIsLeftForTheOther()
+        {
+            Uri dev = new Uri(Device.Url);
+            Uri dead = new Uri(StandInHost.FreeUrl());
+            CzConnectInfo con = new CzConnectInfo((byte)3);
+            con.Account = Device.Options.Account;
+            con.Password = Device.Options.Password;
+            con.SetAstConnection("main", new CzConnectIp { Ip = dead.Host, Port = dead.Port });
+            con.SetAstConnection("back", new CzConnectIp { Ip = dev.Host, Port = dev.Port });
+            con.SetMainConnection("main");
+
+            var login = await Mh.AccountTestLogin(con);
+            Assert.Equal(0, login.ErrorCode);
+            Assert.Equal(Device.Url.TrimEnd('/'), con.BaseUrl);
+            con.ApiToken = login.ReturnData.Token;
+
+            // the session falls back to the dead relay: the request fails there and is retried on the other one
+            con.SetMainConnection("main");
+            Sign.SetConnection(con);
+            var layout = await Mh.GetLayoutSetting(Sign);
+            Assert.Equal(0, layout.ErrorCode);
+            Assert.Equal(Device.Url.TrimEnd('/'), con.BaseUrl);
         }
 
         [Fact]

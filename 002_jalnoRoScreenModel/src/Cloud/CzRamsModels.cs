@@ -293,6 +293,7 @@ namespace jalnoRo.ScreenModel.Models.HttpUtilities
         public string RequestCmd { get; set; }
         public int ReturnCode { get; set; }
         public int Progress { get; set; }
+        public uint ProgressTime { get; set; }
     }
 
     public class CzRemoteUploadRequestParam

@@ -1,4 +1,3 @@
-using zalbeNia.VM;
 using RichCanvas;
 using System;
 using System.Runtime.CompilerServices;

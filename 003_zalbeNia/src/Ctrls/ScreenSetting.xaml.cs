@@ -1,4 +1,3 @@
-using zalbeNia.VM;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,5 +1,4 @@
 using jalnoRo.Common;
-using jalnoRo.Ctrl.TCP;
 using zalbeNia.Common;
 using zalbeNia.ViewModel;
 using System.Windows;

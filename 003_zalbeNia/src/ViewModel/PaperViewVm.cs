@@ -3,7 +3,6 @@ using jalnoRo.ScreenModel;
 using jalnoRo.ScreenModel.Models;
 using zalbeNia.Common;
 using zalbeNia.ViewModel.Dtos;
-using zalbeNia.ViewModel.MainVM;
 using System;
 using System.Collections.ObjectModel;
 using System.IO;

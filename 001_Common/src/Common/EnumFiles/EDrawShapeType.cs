@@ -29,7 +29,7 @@ namespace jalnoRo.Common.EnumFiles
         /// 箭頭
         /// </summary>
         Arrow = 6,
-        Beeline = Line,
+        Beeline = Arrow,
         Dash = DashLine,
         Rect = Rectangle
     }

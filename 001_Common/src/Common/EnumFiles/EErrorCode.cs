@@ -192,6 +192,8 @@ namespace jalnoRo.Common.EnumFiles
         成功 = Success,
         ERROR_SUCCESS = Success,
         jalnoro_sys_success = Success,
+        C00000000 = Success,
+        C00000006 = InputError,
         SUCCESS = Success,
         EErrorCode_NONE = Success,
         NoError = Success,

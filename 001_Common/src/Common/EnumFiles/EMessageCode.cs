@@ -89,6 +89,7 @@ namespace jalnoRo.Common.EnumFiles
         EMessageCode_23 = 23,
         ARE_U_SURE = 1018,
         Code_4030_修改成功 = 1019,
+        M0006 = Code_4030_修改成功,
         DataNoStoreConfirm = 1020,
         DeleteLdu = 1021,
         DisConnectConfirm = 1022,

@@ -22,6 +22,7 @@ namespace jalnoRo.Common.EnumFiles
         ModuleRebooting = 7,
         Canceling = 8,
         ScheduleWaiting = 9,
-        Wait = 10
+        Wait = 10,
+        EBePatient = Wait
     }
 }

@@ -38,6 +38,11 @@ namespace jalnoRo.Common
             logger.Error(ex, ex?.Message);
         }
 
+        public static void Error(string msg)
+        {
+            logger.Error(msg);
+        }
+
         public static void Info(string msg)
         {
             logger.Info(msg);

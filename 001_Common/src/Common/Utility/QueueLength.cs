@@ -1,11 +1,13 @@
+using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace jalnoRo.Common
 {
     /// <summary>
     /// 定长队列：超过容量时丢弃最早的元素
     /// </summary>
-    public class QueueLength<T>
+    public class QueueLength<T> : IEnumerable<T>
     {
         private readonly Queue<T> queue = new Queue<T>();
         private readonly object locker = new object();
@@ -46,6 +48,19 @@ namespace jalnoRo.Common
             {
                 return queue.Count > 0 ? queue.Dequeue() : default(T);
             }
+        }
+
+        public IEnumerator<T> GetEnumerator()
+        {
+            lock (locker)
+            {
+                return queue.ToList().GetEnumerator();
+            }
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
         }
     }
 }

@@ -9,5 +9,13 @@ namespace jalnoRo.Common
         {
             return SerializerHelper.DeserializeToObject<T>(str);
         }
+    
+        /// <summary>
+        /// 深度拷贝（同 SerializerHelper.Clone）
+        /// </summary>
+        public static T Clone<T>(this T realObject) where T : class
+        {
+            return SerializerHelper.Clone<T>(realObject);
+        }
     }
 }

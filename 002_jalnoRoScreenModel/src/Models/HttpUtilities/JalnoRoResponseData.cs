@@ -135,7 +135,7 @@ namespace jalnoRo.ScreenModel.Models.HttpUtilities
     /// <summary>
     /// 系统时间
     /// </summary>
-    public class GetTimeResponseData
+    public class GetTimeResponseData : JalnoRoSetTimeParam
     {
     }
 
@@ -144,6 +144,17 @@ namespace jalnoRo.ScreenModel.Models.HttpUtilities
     /// </summary>
     public class JalnoRoGetTimezoneTableResponseData
     {
+        public List<CzTimezoneItem> TimezoneList { get; set; } = new List<CzTimezoneItem>();
+    }
+
+    /// <summary>
+    /// 时区（Offset：分钟）
+    /// </summary>
+    public class CzTimezoneItem
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public int Offset { get; set; }
     }
 
     /// <summary>

@@ -267,28 +267,28 @@ namespace jalnoRo.ScreenModel.Models.JsonConfigs
     /// <summary>
     /// 邮件配置
     /// </summary>
-    public class CzEmailSetting
+    public partial class CzEmailSetting
     {
     }
 
     /// <summary>
     /// GPS信息
     /// </summary>
-    public class CzGpsConfig
+    public partial class CzGpsConfig
     {
     }
 
     /// <summary>
     /// GPS模式设置
     /// </summary>
-    public class CzGpsMode
+    public partial class CzGpsMode
     {
     }
 
     /// <summary>
     /// NPS配置
     /// </summary>
-    public class CzNpsConfig
+    public partial class CzNpsConfig
     {
     }
 
@@ -370,7 +370,7 @@ namespace jalnoRo.ScreenModel.Models.JsonConfigs
     /// <summary>
     /// 色度值
     /// </summary>
-    public class CzChromeValue
+    public partial class CzChromeValue
     {
     }
 

@@ -289,7 +289,7 @@ namespace jalnoRo.ScreenModel
         /// </summary>
         /// <param name="cb"></param>
         /// <returns></returns>
-        public async Task<JalnoRoGetHubInfoResult> GetHubInfoList(QueryComponentStatus cb, CancellationToken? token)
+        public async Task<JalnoRoGetHubInfoResult> GetHubInfoList(QueryComponentStatus cb, CancellationToken? token = null)
         {
             var rst = new JalnoRoGetHubInfoResult();
             rst.ErrorCode = 3;
@@ -483,7 +483,7 @@ namespace jalnoRo.ScreenModel
         /// </summary>
         /// <param name="cb"></param>
         /// <returns></returns>
-        public async Task<JalnoRoGetModuleInfoResult> GetModuleInfoList(QueryComponentStatus cb, CancellationToken? token)
+        public async Task<JalnoRoGetModuleInfoResult> GetModuleInfoList(QueryComponentStatus cb, CancellationToken? token = null)
         {
             var rst = new JalnoRoGetModuleInfoResult();
             rst.ErrorCode = 3;

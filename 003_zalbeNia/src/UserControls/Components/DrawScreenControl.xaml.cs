@@ -1,7 +1,6 @@
 using jalnoRo.Common;
 using jalnoRo.ScreenModel;
 using jalnoRo.ScreenModel.Models;
-using jalnoRo.ScreenModel.Models.EntityModels;
 using jalnoRo.ScreenModel.Models.JsonConfigs;
 using zalbeNia.UserControls.Adorners;
 using zalbeNia.ViewModel.ControlVM;

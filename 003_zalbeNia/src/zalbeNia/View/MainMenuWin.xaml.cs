@@ -4,7 +4,6 @@ using jalnoRo.ScreenModel;
 using jalnoRo.ScreenModel.Models;
 using jalnoRo.ScreenModel.Models.JsonConfigs;
 using zalbeNia.Common;
-using zalbeNia.Controller;
 using zalbeNia.PopWindow;
 using zalbeNia.UserControls;
 using zalbeNia.UserControls.Adorners;
@@ -42,7 +41,7 @@ namespace zalbeNia.View
             this.Left = (SystemParameters.WorkArea.Width - 800) * 0.2;
             InitializeComponent();
             InitWorker();
-            _viewModel = new MainMenuVm();
+            _viewModel = new MainMenuVm() { WindowX = this };
             DataContext = _viewModel;
         }
 
@@ -468,7 +467,19 @@ namespace zalbeNia.View
             {
                 Owner = win
             };
-            inputName.ShowDialog();
+            if (inputName.ShowDialog() == true)
+            {
+                var inputVm = inputName.DataContext as InputNameVm;
+                var rst = _viewModel.SaveTemplate(inputVm.NameContent);
+                if (rst == EErrorCode.EErrorCode_NONE)
+                {
+                    MsgBoxHelper.InfoBox(sender, EMessageCode.EMessageCode_Success);
+                }
+                else
+                {
+                    MsgBoxHelper.WarningBox(sender, rst);
+                }
+            }
         }
 
         /// <summary>
@@ -1270,7 +1281,7 @@ namespace zalbeNia.View
                     //测试远程协助服务器的速度
                     var rst = _viewModel.TestAssistServerSpeed(out var suc);
                     //查询远程协助相关数据
-                    if (_viewModel.QueryAssistData(out var hasCalling, out var hasAccept) == EErrorCode.EErrorCode_NONE)
+                    if (_viewModel.QueryAssistData(out var hasCalling, out var hasDisconnect) == EErrorCode.EErrorCode_NONE)
                     {
                         if (hasCalling)
                         {
@@ -1281,8 +1292,8 @@ namespace zalbeNia.View
                             _assistBgWorker.ReportProgress(2);
                         }
 
-                        //收到远程协助请求 刷新当前界面
-                        if (hasAccept)
+                        //远程协助记录已终止 刷新当前界面
+                        if (hasDisconnect)
                         {
                             _assistBgWorker.ReportProgress(4);
                         }
@@ -1330,7 +1341,6 @@ namespace zalbeNia.View
             if (value == 4)
             {
                 ScreenConnectRefresh();
-                MsgBoxHelper.ShowNoticeBox(Window.GetWindow(this), EMessageCode.EMessageCode_NewScreen);
             }
 
             if (value == 3)
@@ -1426,6 +1436,11 @@ namespace zalbeNia.View
                     {
                         _assistBgWorker.RunWorkerAsync(cts.Token);     //开启测速线程
                     }
+                    if (!_speedWorker.IsBusy)
+                    {
+                        _speedWorker.RunWorkerAsync(cts.Token);
+                    }
+                    _viewModel.TestSpeed = true;
 
                     _viewModel.IsEngineerLogin = MainHttpMethod.Instance.TechniqueUser.IsLogin;
                     _viewModel.UserText = MainHttpMethod.Instance.TechniqueUser.UserName;

@@ -652,7 +652,7 @@ namespace zalbeNia.ViewModel
             }
         }
 
-        private void RefreshBrightness()
+        protected void RefreshBrightness()
         {
             var config = MagerScreenManage.Instance.GetCurrentScreenConfig().BrightConfig;
             if (config == null)

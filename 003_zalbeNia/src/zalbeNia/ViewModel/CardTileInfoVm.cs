@@ -1,6 +1,5 @@
 using jalnoRo.Common.EnumFiles;
 using jalnoRo.ScreenModel.Models;
-using jalnoRo.ScreenModel.Models.CmMessages;
 using jalnoRo.ScreenModel.Models.JsonConfigs;
 using zalbeNia.Common;
 using System.Runtime.CompilerServices;

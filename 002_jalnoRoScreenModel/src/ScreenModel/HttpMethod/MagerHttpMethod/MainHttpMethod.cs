@@ -21,7 +21,7 @@ namespace jalnoRo.ScreenModel
         /// <param name="cb">query cancel callback</param>
         /// <param name="token">query cancel token</param>
         /// <returns></returns>
-        public async Task<JalnoRoGetFanInfoResult> GetFanInfoList(QueryComponentStatus cb, CancellationToken? token)
+        public async Task<JalnoRoGetFanInfoResult> GetFanInfoList(QueryComponentStatus cb, CancellationToken? token = null)
         {
             #region param init
 

@@ -674,9 +674,11 @@ namespace zalbeNia.ViewModel
                             if (!singlePageDict.ContainsKey(menuId) || refresh)
                             {
                                 var view = new ScreenOverView();
+                                ((ViewModelBase)view.DataContext).WindowX = WindowX;
                                 singlePageDict[menuId] = null;
                                 SingleMainModel = view;
                             }
+                            SingleModel = SingleMainModel;
                             MenuTitle = ResourceHelper.GetString("Menu_OverView");
                             res = EErrorCode.SUCCESS;
                         }
@@ -721,6 +723,7 @@ namespace zalbeNia.ViewModel
                             if (!singlePageDict.ContainsKey(menuId) || refresh)
                             {
                                 view = new NewStruct();
+                                ((ViewModelBase)view.DataContext).WindowX = WindowX;
                                 singlePageDict[menuId] = view;
                             }
                             else
@@ -1534,6 +1537,8 @@ namespace zalbeNia.ViewModel
             }
             catch (Exception ex)
             {
+                LogHelper.Error("<SaveProject>", ex);
+                res = EErrorCode.UNKNOWN_ERROR;
             }
             return res;
         }
@@ -1563,6 +1568,8 @@ namespace zalbeNia.ViewModel
             }
             catch (Exception ex)
             {
+                LogHelper.Error("<SaveTemplate>", ex);
+                res = EErrorCode.UNKNOWN_ERROR;
             }
             return res;
         }
@@ -1583,6 +1590,7 @@ namespace zalbeNia.ViewModel
                 {
                     if (scr.ScreenId == signData.Id.ToString("D"))
                     {
+                        ConnectIp = scr.HttpRequestIp;
                         config.ConnectIp = ConnectIp;
                         config.ConnectPort = scr.HttpRequestPort;
                         var port = scr.HttpRequestPort;
@@ -1808,6 +1816,7 @@ namespace zalbeNia.ViewModel
             var appointView = RemoteModel as AppointmentList;
             if (appointView != null)
             {
+                appointView.StopBackground();
                 appointView.InitWorker();
             }
         }

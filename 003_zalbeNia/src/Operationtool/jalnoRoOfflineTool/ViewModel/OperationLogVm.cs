@@ -4,7 +4,6 @@ using jalnoRo.ScreenModel;
 using jalnoRo.ScreenModel.Models;
 using jalnoRo.ScreenModel.Models.HttpUtilities;
 using zalbeNia.ViewModel.Dtos;
-using zalbeNia.ViewModel.MainVM;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

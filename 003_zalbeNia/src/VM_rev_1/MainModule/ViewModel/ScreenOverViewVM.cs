@@ -1,6 +1,5 @@
 using jalnoRo.Common;
 using jalnoRo.Common.EnumFiles;
-using jalnoRo.Common.JsonHelper;
 using jalnoRo.ScreenModel;
 using jalnoRo.ScreenModel.Models;
 using jalnoRo.ScreenModel.Models.HttpUtilities;
@@ -9,7 +8,6 @@ using zalbeNia.Common;
 using zalbeNia.UserControls.Components;
 using zalbeNia.ViewModel.ControlVM;
 using zalbeNia.ViewModel.Dtos;
-using zalbeNia.Windows;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

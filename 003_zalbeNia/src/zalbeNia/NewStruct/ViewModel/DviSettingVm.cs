@@ -1,6 +1,5 @@
 using jalnoRo.Common;
 using jalnoRo.Common.EnumFiles;
-using jalnoRo.Common.StaicModels;
 using jalnoRo.ScreenModel.Models;
 using jalnoRo.ScreenModel.Models.JsonConfigs;
 using zalbeNia.Common;

@@ -29,8 +29,8 @@ namespace zalbeNia.UserControls.Components
         /// <summary>
         /// 在画布上的位置
         /// </summary>
-        public int PosX { get; set; }
-        public int PosY { get; set; }
+        public double PosX { get; set; }
+        public double PosY { get; set; }
 
         /// <summary>
         /// 矩形尺寸

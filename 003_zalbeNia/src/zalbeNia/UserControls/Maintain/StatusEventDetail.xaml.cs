@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using zalbeNia.UserControls.MultiManage;
-using zalbeNia.Messaging;
 using zalbeNia.Common;
 
 namespace zalbeNia.UserControls.Maintain

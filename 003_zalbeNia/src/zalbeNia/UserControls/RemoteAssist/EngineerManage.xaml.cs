@@ -1,7 +1,5 @@
 using jalnoRo.Common;
 using jalnoRo.Common.EnumFiles;
-using jalnoRo.Common.Models.ScreenModel;
-using jalnoRo.Common.TempLog;
 using zalbeNia.Common;
 using zalbeNia.ViewModel;
 using System;

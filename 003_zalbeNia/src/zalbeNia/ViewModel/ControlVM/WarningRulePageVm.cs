@@ -1589,7 +1589,7 @@ namespace zalbeNia.ViewModel.ControlVM
             }
         }
 
-        private CzWarningConfig _config;
+        protected CzWarningConfig _config;
         private CmConfigRuleDto _initObj;
         #endregion
 
@@ -1796,7 +1796,7 @@ namespace zalbeNia.ViewModel.ControlVM
             return task.Result;
         }
 
-        private void SetWarningSetting()
+        protected void SetWarningSetting()
         {
             _config.SystemInfo.RebootInfo.RebootTime = string.Format("{0:D2}:{1:D2}", RebootTime / 100, RebootTime % 100);
             _config.SystemInfo.RebootInfo.Enable = (byte)(RebootEnable ? 1 : 0);

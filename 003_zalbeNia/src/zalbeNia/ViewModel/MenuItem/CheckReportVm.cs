@@ -1,15 +1,9 @@
 using jalnoRo.Common;
-using jalnoRo.Common.ControlCenter;
 using jalnoRo.Common.EnumFiles;
 using jalnoRo.ScreenModel;
-using jalnoRo.ScreenModel.MessageModel;
 using jalnoRo.ScreenModel.Models.HttpUtilities;
 using jalnoRo.ScreenModel.Models.JsonConfigs;
-using jalnoRo.ScreenModel.Web;
 using zalbeNia.Common;
-using zalbeNia.Model;
-using zalbeNia.Properties;
-using zalbeNia.View.ControlView;
 using zalbeNia.ViewModel.ControlVM;
 using Microsoft.Win32;
 using Newtonsoft.Json;

@@ -593,6 +593,16 @@ namespace zalbeNia.ViewModel
                                 errMessage.AppendFormat("{0}:{1}\n", oper.ScreenName, ResourceHelper.GetString($"EErrorCode_{upgradeRes.RtnCode}"));
                             }
                         }
+                        else if (oper.OperType == EProcessType.Reset_Multi)
+                        {
+                            var opResetTask = MainHttpMethod.Instance.DoSystemReset(httpUrl, token);
+                            opResetTask.Wait();
+                            CzMainboadResetResult resetRes = opResetTask.Result;
+                            if (resetRes.RtnCode != EErrorCode.Success)
+                            {
+                                errMessage.AppendFormat("{0}:{1}\n", oper.ScreenName, ResourceHelper.GetString($"EErrorCode_{resetRes.RtnCode}"));
+                            }
+                        }
                     }
                     catch (Exception ex)
                     {

@@ -1,6 +1,5 @@
 using jalnoRo.Common;
 using jalnoRo.Common.EnumFiles;
-using jalnoRo.Common.weData;
 using jalnoRo.ScreenModel;
 using jalnoRo.ScreenModel.Models.JsonConfigs;
 using Newtonsoft.Json;

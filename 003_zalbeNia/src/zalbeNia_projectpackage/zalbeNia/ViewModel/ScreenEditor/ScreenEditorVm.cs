@@ -14,7 +14,6 @@ using jalnoRo.ScreenModel.Models;
 using jalnoRo.ScreenModel.Models.JsonConfigs;
 using zalbeNia.Common;
 using zalbeNia.ViewModel;
-using zalbeNia.ViewModel.ScreenEditor;
 using System.IO;
 using System.Windows.Media;
 using Panuon.WPF.UI;

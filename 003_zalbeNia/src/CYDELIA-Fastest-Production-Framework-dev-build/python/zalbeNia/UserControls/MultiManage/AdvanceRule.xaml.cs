@@ -6,11 +6,9 @@ using zalbeNia.UserControls.Components;
 using zalbeNia.ViewModel;
 using zalbeNia.ViewModel.ControlVM;
 using zalbeNia.ViewModel.Dtos;
-using zalbeNia.ViewModel.PageVM;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using zalbeNia.Plugins;
 
 namespace zalbeNia.UserControls.MultiManage
 {

@@ -1,7 +1,6 @@
 using jalnoRo.Common;
 using jalnoRo.Common.EnumFiles;
 using zalbeNia.Common;
-using zalbeNia.OptionStrategy;
 using zalbeNia.PopWindow;
 using zalbeNia.UserControls.Components;
 using zalbeNia.ViewModel;

@@ -8,7 +8,6 @@ using zalbeNia.ViewModel.Dtos;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using zalbeNia.Plugins;
 
 namespace zalbeNia.UserControls.MultiManage
 {

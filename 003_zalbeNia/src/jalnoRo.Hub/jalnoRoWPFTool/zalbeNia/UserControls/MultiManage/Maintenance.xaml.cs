@@ -1,4 +1,3 @@
-using jalnoRo.Common.Comm;
 using jalnoRo.Common.EnumFiles;
 using System.Windows;
 using System.Windows.Controls;
