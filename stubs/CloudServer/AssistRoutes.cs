@@ -41,7 +41,8 @@ namespace CloudServer
                 if (userId == null) return Unauthorized();
                 lock (S.Sync)
                 {
-                    return Reply(Codes.Ok, new { User = S.Engineers.First(e => e.UserId == userId) });
+                    var eng = S.Engineers.FirstOrDefault(e => e.UserId == userId && e.Enable != 3);
+                    return eng == null ? Reply(Codes.NotFound) : Reply(Codes.Ok, new { User = eng });
                 }
             });
 
@@ -81,8 +82,14 @@ namespace CloudServer
                 {
                     var a = S.Appointments.FirstOrDefault(x => x.Id == id);
                     if (a == null) return Reply(Codes.NotFound);
+                    // a handler id takes (or assigns) the appointment, an empty one hands it back, none leaves it
                     string handlerId = p.Value<string>("HandlerId");
-                    if (!string.IsNullOrEmpty(handlerId))
+                    if (handlerId == string.Empty)
+                    {
+                        a.HandlerId = null;
+                        a.ProgressUser = null;
+                    }
+                    else if (handlerId != null)
                     {
                         var eng = S.Engineers.FirstOrDefault(e => e.UserId == handlerId && e.Enable != 3);
                         if (eng == null) return Reply(Codes.NotFound);

@@ -218,24 +218,26 @@ namespace jalnoRo.Tests
             Assert.Equal(0, list.ErrorCode);
             Assert.Equal(new[] { "1", "2" }, list.Data.Records.Select(r => r.Id));
 
-            // accept a calling one (taken by me, operating), refuse one with a reason, finish one
-            Assert.Equal(0, Mh.UpdateAppointmentStatus(new CzRamsUpdateAppointmentParam { Id = "4", Status = 4, HandlerId = Mh.TechniqueUser.UserId }).Result.ErrorCode);
-            Assert.Equal(0, Mh.UpdateAppointmentStatus(new CzRamsUpdateAppointmentParam { Id = "5", Status = 1, Remark = "no time" }).Result.ErrorCode);
-            Assert.Equal(0, Mh.UpdateAppointmentStatus(new CzRamsUpdateAppointmentParam { Id = "3", Status = 5 }).Result.ErrorCode);
-            var mine = Mh.GetCustomerAppointList(new CzRamsQueryAppointmentsParam { PageNo = 1, Status = "4", HandlerId = Mh.TechniqueUser.UserId }).Result;
-            Assert.Equal("4", mine.Data.Records.Single().Id);
+            // as AppointmentListVm: accept (assigned to me), decline (handed back with a reason), finish
+            Assert.Equal(0, Update("1", 2, Mh.TechniqueUser.UserId, null));
+            Assert.Equal(0, Update("3", 1, string.Empty, "no time"));
+            Assert.Equal(0, Update("4", 5, null, null));
+            var mine = Mh.GetCustomerAppointList(new CzRamsQueryAppointmentsParam { PageNo = 1, Status = "2", HandlerId = Mh.TechniqueUser.UserId }).Result;
+            Assert.Equal("1", mine.Data.Records.Single().Id);
             Assert.Equal("Administrator", mine.Data.Records.Single().ProgressUser);
-            Assert.Equal(new[] { "1", "2", "5" }, Mh.GetCustomerAppointList(new CzRamsQueryAppointmentsParam { PageNo = 1, Status = "1" }).Result.Data.Records.Select(r => r.Id).OrderBy(x => x));
-            Assert.Equal("3", Mh.GetCustomerAppointList(new CzRamsQueryAppointmentsParam { PageNo = 1, Status = "5" }).Result.Data.Records.Single().Id);
+            var open = Mh.GetCustomerAppointList(new CzRamsQueryAppointmentsParam { PageNo = 1, Status = "1" }).Result.Data.Records;
+            Assert.Equal(new[] { "2", "3" }, open.Select(r => r.Id));
+            Assert.Null(open[1].ProgressUser);
+            Assert.Equal("4", Mh.GetCustomerAppointList(new CzRamsQueryAppointmentsParam { PageNo = 1, Status = "5" }).Result.Data.Records.Single().Id);
 
-            // assign to an engineer found by keyword; re-assign to another
+            // assign to an engineer found by keyword, then re-assign to me
             AssignEngineerDto eng = Mh.GetAssignEngineerList("One", DateTime.Now.ToString("yyyy-MM-dd")).Result.Data.EgineerList.Single();
-            Assert.Equal(1, eng.Workload);
-            Assert.Equal(0, Mh.UpdateAppointmentStatus(new CzRamsUpdateAppointmentParam { Id = "1", Status = 2, HandlerId = eng.UserId }).Result.ErrorCode);
-            Assert.Equal(2, Mh.GetAssignEngineerList("One", "").Result.Data.EgineerList.Single().Workload);
-            Assert.Equal(0, Mh.UpdateAppointmentStatus(new CzRamsUpdateAppointmentParam { Id = "1", Status = 2, HandlerId = Mh.TechniqueUser.UserId }).Result.ErrorCode);
+            Assert.Equal(0, eng.Workload);
+            Assert.Equal(0, Update("2", 2, eng.UserId, null));
             Assert.Equal(1, Mh.GetAssignEngineerList("One", "").Result.Data.EgineerList.Single().Workload);
-            Assert.Equal("Administrator", Mh.GetCustomerAppointList(new CzRamsQueryAppointmentsParam { PageNo = 1, Status = "2" }).Result.Data.Records.Single().ProgressUser);
+            Assert.Equal(0, Update("2", 2, Mh.TechniqueUser.UserId, null));
+            Assert.Equal(0, Mh.GetAssignEngineerList("One", "").Result.Data.EgineerList.Single().Workload);
+            Assert.Equal(2, Mh.GetCustomerAppointList(new CzRamsQueryAppointmentsParam { PageNo = 1, Status = "2", HandlerId = Mh.TechniqueUser.UserId }).Result.Data.Total);
 
             // search options of the list
             Assert.Equal(new[] { "Org A", "Org B" }, Mh.GetDataTextList(JalnoRoConst.KRamsDataKeyOrg).Result.Data.ItemList.Select(i => i.ItemName));
@@ -328,6 +330,12 @@ namespace jalnoRo.Tests
 
                 Assert.NotEqual(0, Mh.GetCustomerSignConnection(new[] { Cloud.BaseUrl }, new CzRamsSignClientParam { RecordId = "99" }).Result.ErrorCode);
             }
+        }
+
+        private static int Update(string id, int status, string handlerId, string remark)
+        {
+            var param = new CzRamsUpdateAppointmentParam { Id = id, Status = status, HandlerId = handlerId, Remark = remark };
+            return Mh.UpdateAppointmentStatus(param).Result.ErrorCode;
         }
 
         internal static string Base64(string s)

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using jalnoRo.Common.EnumFiles;
@@ -152,9 +153,13 @@ namespace jalnoRo.Tests
         public void Time_and_time_zones_are_read_and_the_time_is_set()
         {
             // B5e
-            Assert.Equal(0, Mh.GetTimezoneTable().Result.ErrorCode);
+            JalnoRoGetTimezoneTableResult zones = Mh.GetTimezoneTable().Result;
+            Assert.Equal(0, zones.ErrorCode);
+            Assert.NotEmpty(zones.ReturnData.TimezoneList);
             Assert.Equal(0, Mh.GetSystemTime().Result.ErrorCode);
             Assert.Equal(EErrorCode.Success, Mh.SetSystemTime(new CzTimeConfig { Mode = 0, ISOTime = "2030-01-02T03:04:05+00:00" }).Result);
+            DateTimeOffset readBack = DateTimeOffset.Parse(Mh.GetSystemTime().Result.ReturnData.ISOTime);
+            Assert.InRange((readBack - DateTimeOffset.Parse("2030-01-02T03:04:05+00:00")).TotalSeconds, -2, 30);
             Assert.Contains(Mh.GetControlEventLog(new JalnoRoGetControlEventListParam { PageNo = 1, RowNums = 10 }).Result.LogList,
                 l => l.EventName == "setTime" && l.Description.Contains("2030-01-02T03:04:05"));
         }

@@ -196,7 +196,7 @@ namespace jalnoRo.ScreenModel.Models.HttpUtilities
         public string SignHeight { get; set; }
         public string ProgressUser { get; set; }
         public int ConnectStatus { get; set; }
-        public int ConnectSpeed { get; set; } = -1;
+        public int ConnectSpeed { get; set; }
         public long Duration { get; set; }
         public int Status { get; set; }
     }

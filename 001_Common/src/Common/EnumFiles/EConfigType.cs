@@ -8,6 +8,6 @@ namespace jalnoRo.Common.EnumFiles
         /// <summary>
         /// 規則參數
         /// </summary>
-        RulePara = 1
+        RulePara = 2
     }
 }

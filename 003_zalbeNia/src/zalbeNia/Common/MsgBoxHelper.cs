@@ -40,7 +40,7 @@ namespace zalbeNia.Common
         /// <summary>
         /// 消息提示
         /// </summary>
-        public static void InfoBox(object sender, EMessageCode code)
+        public static void InfoBox(object sender, EMessageCode code = EMessageCode.Info_SETTING_SUCCESS)
         {
             OnUi(() => Show(sender, MessageText(code), ResourceHelper.GetString("Key_提示"), MessageBoxButton.OK, MessageBoxImage.Information));
         }

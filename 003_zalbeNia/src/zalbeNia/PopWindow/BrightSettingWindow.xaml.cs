@@ -20,7 +20,6 @@ namespace zalbeNia.PopWindow
             InitializeComponent();
 
             _viewModel = new BrightSettingVM();
-            _viewModel.WindowX = this;
             _viewModel.InitOptions();
             this.DataContext = _viewModel;
         }

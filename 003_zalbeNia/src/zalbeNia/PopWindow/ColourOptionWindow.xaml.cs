@@ -14,11 +14,20 @@ namespace zalbeNia.PopWindow
         }
 
         /// <summary>
-        /// 下发选项（saveOriginalToModule / saveTargetToModule）：1 -- 保存到模块；0 -- 不保存
+        /// 下发选项：bit0 原始色度保存到模组，bit1 目标色度保存到模组
         /// </summary>
-        public byte GetOption()
+        public int GetOption()
         {
-            return ckbSave.IsChecked == true ? (byte)1 : (byte)0;
+            int option = 0;
+            if (ckbSaveOri.IsChecked == true)
+            {
+                option |= 1;
+            }
+            if (ckbSaveTar.IsChecked == true)
+            {
+                option |= 2;
+            }
+            return option;
         }
 
         private void BtnClick_Ok(object sender, RoutedEventArgs e)

@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using System.Windows;
-using System.Windows.Controls;
 using Panuon.WPF.UI;
 using jalnoRo.Common.EnumFiles;
 using zalbeNia.Common;
 using zalbeNia.ViewModel;
-using zalbeNia.ViewModel.ControlVM;
 using zalbeNia.ViewModel.Dtos;
 
 namespace zalbeNia.PopWindow
@@ -23,27 +21,6 @@ namespace zalbeNia.PopWindow
 
             _viewModel = new MultiModuleOperateVm(EProcessType.PROCES_TILE_RESET);
             this.DataContext = _viewModel;
-        }
-
-        /// <summary>
-        /// 展开屏幕时读取其模块树
-        /// </summary>
-        private void Expander_SignExpanded(object sender, RoutedEventArgs e)
-        {
-            var sign = (sender as Expander)?.DataContext as ScreenModuleVm;
-            if (sign == null || !sign.NoData)
-            {
-                return;
-            }
-            var rst = EErrorCode.Success;
-            MsgBoxHelper.PendingBox(sender, () =>
-            {
-                rst = sign.GetModuleTree();
-            }, EPendingCode.Loading);
-            if (rst != EErrorCode.Success)
-            {
-                MsgBoxHelper.WarningBox(sender, rst);
-            }
         }
 
         private void BtnClick_Reboot(object sender, RoutedEventArgs e)

@@ -1,5 +1,6 @@
 using jalnoRo;
 using jalnoRo.Common;
+using jalnoRo.Common.EnumFiles;
 using jalnoRo.ScreenModel;
 using jalnoRo.ScreenModel.Models;
 using jalnoRo.ScreenModel.Models.HttpUtilities;

@@ -98,6 +98,7 @@ namespace zalbeNia.ViewModel
                         signScreen.SignName = screen.ScreenName;
                         signScreen.SignId = screen.ScreenId;
                         signScreen.OperType = (int)OperateType;
+                        signScreen.GetModuleTree();
                         sds.SignList.Add(signScreen);
                     }
                 }

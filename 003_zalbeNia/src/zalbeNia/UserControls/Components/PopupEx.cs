@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls.Primitives;
-using System.Windows.Input;
 using System.Windows.Threading;
 
 namespace zalbeNia.UserControls.Components
@@ -56,21 +55,6 @@ namespace zalbeNia.UserControls.Components
             }
         }
 
-        protected override void OnMouseEnter(MouseEventArgs e)
-        {
-            base.OnMouseEnter(e);
-            _closeTimer.Stop();
-        }
-
-        protected override void OnMouseLeave(MouseEventArgs e)
-        {
-            base.OnMouseLeave(e);
-            if (AutoClose)
-            {
-                StartClose();
-            }
-        }
-
         private void StartClose()
         {
             _closeTimer.Stop();
@@ -80,15 +64,17 @@ namespace zalbeNia.UserControls.Components
 
         private void CloseTimer_Tick(object sender, EventArgs e)
         {
-            _closeTimer.Stop();
             if (!AutoClose)
             {
+                _closeTimer.Stop();
                 return;
             }
+            // 鼠标仍在弹出内容上：继续等待
             if (Child != null && Child.IsMouseOver)
             {
                 return;
             }
+            _closeTimer.Stop();
             IsOpen = false;
         }
     }

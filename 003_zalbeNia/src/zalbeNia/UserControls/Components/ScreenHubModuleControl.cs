@@ -32,16 +32,41 @@ namespace zalbeNia.UserControls.Components
             if (e.OldValue is ScreenHubVm oldHub)
             {
                 oldHub.PropertyChanged -= Hub_PropertyChanged;
+                Watch(oldHub, false);
             }
             if (e.NewValue is ScreenHubVm hub)
             {
                 hub.PropertyChanged += Hub_PropertyChanged;
+                Watch(hub, true);
             }
             Refresh();
         }
 
+        /// <summary>
+        /// 模块颜色/文字变化时也重绘
+        /// </summary>
+        private void Watch(ScreenHubVm hub, bool on)
+        {
+            if (hub.ModuleList == null)
+            {
+                return;
+            }
+            foreach (var module in hub.ModuleList)
+            {
+                module.PropertyChanged -= Hub_PropertyChanged;
+                if (on)
+                {
+                    module.PropertyChanged += Hub_PropertyChanged;
+                }
+            }
+        }
+
         private void Hub_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            if (sender is ScreenHubVm hub && e.PropertyName == nameof(ScreenHubVm.ModuleList))
+            {
+                Watch(hub, true);
+            }
             if (!Dispatcher.CheckAccess())
             {
                 Dispatcher.BeginInvoke(new System.Action(Refresh));
@@ -72,12 +97,13 @@ namespace zalbeNia.UserControls.Components
             dc.DrawRectangle(new SolidColorBrush(hub.FillColor), null, hubRect);
 
             int textType = hub.TextType;
-            if (hub.ShowTile && hub.ModuleList != null)
+            if (hub.ModuleList != null)
             {
                 foreach (var module in hub.ModuleList.ToList())
                 {
+                    // 网格（模块边框）按 ShowTile 绘制
                     var rect = new Rect(module.PosX, module.PosY, module.Width, module.Height);
-                    dc.DrawRectangle(new SolidColorBrush(module.FillColor), CzControlPaintingHelper.KBorderPen, rect);
+                    dc.DrawRectangle(new SolidColorBrush(module.FillColor), hub.ShowTile ? CzControlPaintingHelper.KBorderPen : null, rect);
                     string text = ModuleText(module, textType);
                     if (!string.IsNullOrEmpty(text))
                     {

@@ -5,6 +5,11 @@ namespace zalbeNia.ViewModel
     /// </summary>
     public class ScreenBrightnessVm : BrightSettingVM
     {
+        public ScreenBrightnessVm()
+        {
+            base.InitOptions();
+        }
+
         private bool _isEdit;
 
         /// <summary>
@@ -18,6 +23,14 @@ namespace zalbeNia.ViewModel
                 _isEdit = value;
                 OnPropertyChanged("IsEdit");
             }
+        }
+
+        /// <summary>
+        /// 亮度选项只加载一次，之后每次进入页面只刷新当前亮度配置
+        /// </summary>
+        public new void InitOptions()
+        {
+            RefreshBrightness();
         }
 
         /// <summary>
