@@ -29,6 +29,6 @@ namespace jalnoRo.Common.EnumFiles
         /// <summary>
         /// 查詢
         /// </summary>
-        Search = 4
+        Search = View
     }
 }

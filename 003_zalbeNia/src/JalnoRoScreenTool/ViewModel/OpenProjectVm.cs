@@ -214,7 +214,7 @@ namespace zalbeNia.ViewModel
             return error;
         }
 
-        public EErrorCode OpenProjectFile(out string baseUrl)
+        public EErrorCode OpenProjectFile(out string baseUrl, string account = null, string password = null)
         {
             EErrorCode error = EErrorCode.Success;
             baseUrl = string.Empty;
@@ -232,6 +232,10 @@ namespace zalbeNia.ViewModel
                     var screen = new JalnoRoSign();
                     var conn = screen.GetScreenConnection();
                     conn.SetConnection(ip, 0);
+                    if (!string.IsNullOrEmpty(account))
+                    {
+                        conn.SetLoginInfo(account, password, string.Empty);
+                    }
                     baseUrl = conn.BaseUrl;
                     var task = MainHttpMethod.Instance.AccountLogin(conn.BaseUrl, conn.Account, MainHttpMethod.Instance.CloudUser.UserName, conn.Password);
                     task.Wait();

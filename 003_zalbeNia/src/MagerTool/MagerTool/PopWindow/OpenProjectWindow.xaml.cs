@@ -86,9 +86,18 @@ namespace zalbeNia.PopWindow
                 MsgBoxHelper.WarningBox(sender, rst);
                 var lgn = new LoginWindow(baseUrl);
                 lgn.Owner = this;
-                lgn.ShowDialog();
-
-                return;
+                if (lgn.ShowDialog() != true)
+                {
+                    return;
+                }
+                var lgnVm = lgn.DataContext as LoginVM;
+                rst = _viewModel.OpenProjectFile(out baseUrl, lgnVm.Name, lgnVm.Pwd);
+                if (rst == EErrorCode.SUCCESS)
+                {
+                    this.DialogResult = true;
+                    this.Close();
+                    return;
+                }
             }
 
             MsgBoxHelper.WarningBox(sender, rst);

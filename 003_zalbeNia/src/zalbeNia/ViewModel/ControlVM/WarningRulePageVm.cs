@@ -1926,7 +1926,7 @@ namespace zalbeNia.ViewModel.ControlVM
 
         public void SetConfigData(EOperationType operType, CmConfigRuleDto data)
         {
-            if(operType == EOperationType.add)
+            if(operType == EOperationType.View)
             {
                 IsEdit = false;
             }

@@ -90,6 +90,9 @@ namespace zalbeNia.ViewModel
 
         public ProgressDialogVm(EProcessType progressType, List<ScreenMaintainReqDto> operationData)
         {
+            var localInfo = new CzConnectInfo(true);
+            this.mbAccount = localInfo.Account;
+            this.mbPwd = localInfo.Password;
             this.stopwatch = new Stopwatch();
             this.operListData = operationData;
             this.ProgressRate = 5;

@@ -121,6 +121,7 @@ namespace zalbeNia.ViewModel
                     check_port.NodeName = string.Format("Port{0}", item.Port);
                     all.AppendChildNode(check_port, false);
                 }
+                check_port.Port = item.Port;
                 CheckBoxTreeVm check_module = new CheckBoxTreeVm(string.Format("Module {0}", item.Position))
                 {
                     Port = item.Port,
