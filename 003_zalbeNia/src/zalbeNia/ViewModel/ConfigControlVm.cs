@@ -71,6 +71,7 @@ namespace zalbeNia.ViewModel.ControlVM
         {
             ConfigType = configType;
             PageSize = 10;
+            CurrentIndex = 1;
             RuleList = new ObservableCollection<ConfigRuleItemDto>();
             _configList = new List<CmConfigRuleDto>();
         }

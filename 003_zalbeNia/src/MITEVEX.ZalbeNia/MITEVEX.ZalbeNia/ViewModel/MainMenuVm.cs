@@ -988,6 +988,7 @@ namespace zalbeNia.ViewModel
                 {
                     case MENU_APPOINTMENTLIST:
                         {
+                            (RemoteModel as AppointmentList)?.StopBackground();
                             AppointmentList view = new AppointmentList();
                             RemoteModel = view;
                             MenuTitle = ResourceHelper.GetString("Menu_Appointment");
