@@ -1067,7 +1067,7 @@ namespace zalbeNia.UserControls.Overview
         /// <param name="e"></param>
         private void ScreenIdx_Changed(object sender, SelectionChangedEventArgs e)
         {
-            if (this.IsLoaded)
+            if (this.IsLoaded && e.AddedItems.Count > 0)
             {
                 this._viewModel.MiniScreenId = (int)(e.AddedItems[0] as CmbBindingModel).OptionValue;
                 this.DrawScreen();
