@@ -148,5 +148,36 @@ namespace jalnoRo.Tests
                 bll.SaveTemplate(new JalnoRoTemplate { TemplateName = "Stadium", ScreenJson = "{\"x\":1}" }, out string newId));
             Assert.Equal(string.Empty, newId);
         }
+
+        [Fact]
+        public void ProjectSavedFromADevice_OpensToTheSameScreen()
+        {
+            // A3 -> A4 -> A2: read the layout from the device, save it as MainMenuVm.SaveProject does, open it as OpenProjectVm does
+            using (ScreenDevice.DeviceServer device = StandInHost.StartDevice())
+            {
+                JalnoRoSign read = new JalnoRoSign();
+                Uri uri = new Uri(device.Url);
+                read.GetScreenConnection().SetConnection(uri.Host, uri.Port);
+                var layout = MainHttpMethod.Instance.GetLayoutSetting(read).Result.ReturnData;
+                read.GetScreenConfig().TileConfig = layout.Layout;
+                Assert.Equal(EErrorCode.Success, read.ReadScreenStructure(layout));
+                Assert.Equal(EErrorCode.jalnoro_sys_success, bll.AddProject(new JalnoRoProject
+                {
+                    ProjectName = "Device",
+                    DeviceIp = uri.Host,
+                    ModuleType = (int)read.GetScreenInfo().ModelType,
+                    ScreenJson = jalnoRo.Common.SerializerHelper.SerializeToString(read.GetScreenConfig(), false)
+                }));
+
+                bll.GetLocalProjectList(out List<JalnoRoProject> projects);
+                Assert.Equal(EErrorCode.jalnoro_sys_success, bll.GetLocalProjectById(Assert.Single(projects).Id, out JalnoRoProject saved));
+                JalnoRoSign opened = new JalnoRoSign();
+                Assert.Equal(EErrorCode.Success, opened.GetTileConfigFromJsonTemplate(saved.ScreenJson, out var config));
+                Assert.Equal(EErrorCode.Success, opened.ReadScreenStructure(config));
+                Assert.Equal(read.GetScreenInfo().ModuleInfoList.Count, opened.GetScreenInfo().ModuleInfoList.Count);
+                Assert.Equal(read.GetScreenInfo().HubInfoList.Count, opened.GetScreenInfo().HubInfoList.Count);
+                Assert.Equal(64, opened.GetScreenInfo().ModuleInfoList.Count);
+            }
+        }
     }
 }

@@ -95,6 +95,7 @@ namespace zalbeNia.View
                     e.Cancel = true;
                     return;
                 }
+                _viewModel.SaveUserFile();      //注销前记下登录账号与所连屏
                 _viewModel.Logout(MainHttpMethod.Instance.LoginType);
             }
             _viewModel.SaveUserFile();

@@ -2226,7 +2226,7 @@ namespace zalbeNia.ViewModel
         {
             if (!File.Exists(filePath))
             {
-                return "";
+                return "0.0.0.0";     //未安装升级工具时视为最低版本
             }
 
             FileVersionInfo fileVer = FileVersionInfo.GetVersionInfo(filePath);
