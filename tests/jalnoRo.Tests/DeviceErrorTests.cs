@@ -64,7 +64,7 @@ namespace jalnoRo.Tests
         [Fact]
         public void Reply_without_its_payload_gives_the_parse_failure_code()
         {
-            using (StandInHost.FixedReply("{\"ErrorCode\":0}", out string url))
+            using (StandInHost.Serve(n => "{\"ErrorCode\":0}", out string url))
             {
                 System.Uri uri = new System.Uri(url);
                 Con.SetConnection(uri.Host, uri.Port);

@@ -1,6 +1,4 @@
 using System;
-using System.Net;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using jalnoRo.Common.EnumFiles;
@@ -18,45 +16,6 @@ namespace jalnoRo.Tests
     /// </summary>
     public class HttpCoreTests : DeviceTestBase
     {
-        /// <summary>A loopback server whose n-th reply (1-based) is given by the test; null = HTTP 500.</summary>
-        private static IDisposable Serve(Func<int, string> reply, out string url)
-        {
-            url = StandInHost.FreeUrl();
-            HttpListener listener = new HttpListener();
-            listener.Prefixes.Add(url + "/");
-            listener.Start();
-            int calls = 0;
-            Task.Run(async () =>
-            {
-                while (listener.IsListening)
-                {
-                    HttpListenerContext ctx;
-                    try { ctx = await listener.GetContextAsync(); }
-                    catch (Exception) { return; }
-                    _ = Task.Run(() =>
-                    {
-                        try
-                        {
-                            string body = reply(Interlocked.Increment(ref calls));
-                            if (body == null)
-                            {
-                                ctx.Response.StatusCode = 500;
-                            }
-                            else
-                            {
-                                byte[] data = Encoding.UTF8.GetBytes(body);
-                                ctx.Response.ContentType = "application/json";
-                                ctx.Response.OutputStream.Write(data, 0, data.Length);
-                            }
-                            ctx.Response.Close();
-                        }
-                        catch (Exception) { }
-                    });
-                }
-            });
-            return listener;
-        }
-
         private static string Envelope(int code, object data)
         {
             return JsonConvert.SerializeObject(new { ErrorCode = code, ReturnData = JsonConvert.SerializeObject(data) });
@@ -83,7 +42,7 @@ namespace jalnoRo.Tests
         public async Task Login_RetriesFailedRequests_AndAKeyThatCannotBeHadThrowsAuth()
         {
             int logins = 0;
-            using (Serve(n => { logins = n; return n < 3 ? null : Envelope(0, new { Token = "abc" }); }, out string url))
+            using (StandInHost.Serve(n => { logins = n; return n < 3 ? null : Envelope(0, new { Token = "abc" }); }, out string url))
             {
                 var rst = await Mh.AccountLogin(url, "admin", "", "pwd");
                 Assert.Equal(0, rst.ErrorCode);
@@ -91,7 +50,7 @@ namespace jalnoRo.Tests
                 Assert.Equal(3, logins);
             }
 
-            using (Serve(n => Envelope(1, null), out string url))
+            using (StandInHost.Serve(n => Envelope(1, null), out string url))
             {
                 CzConnectInfo con = new CzConnectInfo(1);
                 Uri uri = new Uri(url);
@@ -133,7 +92,7 @@ namespace jalnoRo.Tests
             try
             {
                 // 1st request = systemReset: the device does not answer in time; then it accepts the login again
-                using (Serve(n =>
+                using (StandInHost.Serve(n =>
                 {
                     if (n == 1)
                     {

@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using jalnoRo.ScreenModel;
 using jalnoRo.ScreenModel.Models;
@@ -30,14 +31,14 @@ namespace jalnoRo.Tests
             return DeviceServer.Start(FreeUrl(), options);
         }
 
-        /// <summary>A server that answers every request with the same body (replies no stand-in gives).</summary>
-        public static IDisposable FixedReply(string body, out string url)
+        /// <summary>A loopback server whose n-th reply (1-based) is given by the test; null = HTTP 500.</summary>
+        public static IDisposable Serve(Func<int, string> reply, out string url)
         {
             url = FreeUrl();
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add(url + "/");
             listener.Start();
-            byte[] data = Encoding.UTF8.GetBytes(body);
+            int calls = 0;
             Task.Run(async () =>
             {
                 while (listener.IsListening)
@@ -45,9 +46,25 @@ namespace jalnoRo.Tests
                     HttpListenerContext ctx;
                     try { ctx = await listener.GetContextAsync(); }
                     catch (Exception) { return; }
-                    ctx.Response.ContentType = "application/json";
-                    ctx.Response.OutputStream.Write(data, 0, data.Length);
-                    ctx.Response.Close();
+                    _ = Task.Run(() =>
+                    {
+                        try
+                        {
+                            string body = reply(Interlocked.Increment(ref calls));
+                            if (body == null)
+                            {
+                                ctx.Response.StatusCode = 500;
+                            }
+                            else
+                            {
+                                byte[] data = Encoding.UTF8.GetBytes(body);
+                                ctx.Response.ContentType = "application/json";
+                                ctx.Response.OutputStream.Write(data, 0, data.Length);
+                            }
+                            ctx.Response.Close();
+                        }
+                        catch (Exception) { }
+                    });
                 }
             });
             return listener;

@@ -128,11 +128,7 @@ namespace jalnoRo.ScreenModel.Models.HttpUtilities
                             rst.ReturnData = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                             return rst;
                         }
-                        string dir = Path.GetDirectoryName(Path.GetFullPath(savePath));
-                        if (!Directory.Exists(dir))
-                        {
-                            Directory.CreateDirectory(dir);
-                        }
+                        FileHelper.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(savePath)));
                         using (Stream src = await response.Content.ReadAsStreamAsync().ConfigureAwait(false))
                         using (FileStream fs = new FileStream(savePath, FileMode.Create, FileAccess.Write))
                         {

@@ -182,15 +182,4 @@ namespace jalnoRo.ScreenModel
             return CheckLoginSuccess(con);
         }
     }
-
-    /// <summary>
-    /// 以整数表示的命令转为命令字符串
-    /// </summary>
-    internal static class CmdStrExtension
-    {
-        public static string ToCmdStr(this int cmd)
-        {
-            return ((EMagerRequest)cmd).ToCmdStr();
-        }
-    }
 }

@@ -229,17 +229,10 @@ namespace jalnoRo.ScreenModel.Models
     }
 
     /// <summary>
-    /// 控制事件日志
+    /// 控制事件日志(同 CzControlLogInfo)
     /// </summary>
-    public class jalnoRoControlLogsDto
+    public class jalnoRoControlLogsDto : HttpUtilities.CzControlLogInfo
     {
-        public string EventName { get; set; }
-        public string EventLevel { get; set; }
-        public string StartTime { get; set; }
-        public string Description { get; set; }
-        public string Terminal { get; set; }
-        public string FromIp { get; set; }
-        public string Account { get; set; }
     }
 
     /// <summary>
