@@ -20,9 +20,7 @@ namespace CloudServer
         {
             app.MapPost("/Assist/EnginLogin", async (HttpRequest req) =>
             {
-                var p = await Body<JObject>(req);
-                string account = p?.GetValue("Account", StringComparison.OrdinalIgnoreCase)?.ToString();
-                string pwd = CloudState.DecodePassword(p?.GetValue("Password", StringComparison.OrdinalIgnoreCase)?.ToString());
+                var (account, pwd) = await Credentials(req);
                 Engineer eng;
                 lock (S.Sync)
                 {

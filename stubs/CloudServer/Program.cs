@@ -114,6 +114,14 @@ namespace CloudServer
             }
         }
 
+        /// <summary>Account and decoded password of a login body.</summary>
+        protected static async Task<(string Account, string Password)> Credentials(HttpRequest req)
+        {
+            var p = await Body<JObject>(req);
+            return (p?.GetValue("Account", StringComparison.OrdinalIgnoreCase)?.ToString(),
+                CloudState.DecodePassword(p?.GetValue("Password", StringComparison.OrdinalIgnoreCase)?.ToString()));
+        }
+
         protected static string Bearer(HttpRequest req)
         {
             string h = req.Headers.Authorization.ToString();
@@ -149,9 +157,7 @@ namespace CloudServer
         {
             app.MapPost("/Cloud/UserLogin", async (HttpRequest req) =>
             {
-                var p = await Body<JObject>(req);
-                string account = p?.GetValue("Account", StringComparison.OrdinalIgnoreCase)?.ToString();
-                string pwd = CloudState.DecodePassword(p?.GetValue("Password", StringComparison.OrdinalIgnoreCase)?.ToString());
+                var (account, pwd) = await Credentials(req);
                 CloudUser user;
                 lock (S.Sync)
                 {

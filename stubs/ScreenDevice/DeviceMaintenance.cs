@@ -158,13 +158,13 @@ namespace ScreenDevice
             On("maintenance", "getSystemDiagnosisProgress", b =>
             {
                 Reply r = Poll(b, "id");
-                JObject report = reports.FirstOrDefault(x => (long)x["ReportId"] == (long?)P(b, "id"));
+                JObject report = ReportOf(b);
                 if (r.Code == KOk && report != null) report["Progress"] = ((JObject)r.Data)["Progress"];
                 return r;
             });
             On("maintenance", "deleteSystemDiagnosisReport", b =>
             {
-                JObject report = reports.FirstOrDefault(x => (long)x["ReportId"] == (long?)P(b, "id"));
+                JObject report = ReportOf(b);
                 if (report == null) return new Reply(KNoData);
                 reports.Remove(report);
                 return new Reply(KOk);
@@ -178,7 +178,7 @@ namespace ScreenDevice
             });
             On("status", "getSystemDiagnosisReport", b =>
             {
-                JObject report = reports.FirstOrDefault(x => (long)x["ReportId"] == (long?)P(b, "id"));
+                JObject report = ReportOf(b);
                 return report == null ? new Reply(KNoData) : new Reply(KOk, report);
             });
 
@@ -237,6 +237,12 @@ namespace ScreenDevice
                 mappingPlan = (JObject)b.DeepClone();
                 return new Reply(KOk, mappingPlan);
             });
+        }
+
+        /// <summary>The diagnosis report a request names by "id" (null if there is none).</summary>
+        private JObject ReportOf(JObject b)
+        {
+            return reports.FirstOrDefault(x => (long)x["ReportId"] == (long?)P(b, "id"));
         }
 
         #region Tasks
@@ -349,6 +355,7 @@ namespace ScreenDevice
         {
             List<Part> hubs = Components("Hub").ToList(), mods = Modules().ToList(), fans = Components("Fan").ToList();
             JObject info = SystemInfo();
+            JObject status = SystemStatus();
             JObject bri = GetSetting("brightness", () => new JObject());
             int errors = pixelErrors?.Count ?? 0;
             report["FinishTime"] = Now();
@@ -363,15 +370,15 @@ namespace ScreenDevice
                 },
                 ["Status"] = new JObject
                 {
-                    ["temperature"] = SystemStatus()["Temperature"].ToString(), ["outsideTemperature"] = "", ["warnStatus"] = new JArray(), ["errorStatus"] = new JArray(),
+                    ["temperature"] = status["Temperature"].ToString(), ["outsideTemperature"] = "", ["warnStatus"] = new JArray(), ["errorStatus"] = new JArray(),
                     ["brightness"] = new JObject { ["briMode"] = Int(bri, "briMode").ToString(), ["bri"] = Int(bri, "bri"), ["briMaxLevel"] = Int(bri, "maxBriLevel"), ["briReport"] = "" },
                     ["pixel"] = new JObject { ["totalRow"] = errors, ["abnormalStat"] = new JObject { ["abnormalRow"] = errors, ["abnormalReport"] = errors == 0 ? "" : errors + " dead pixels" } },
-                    ["door"] = "", ["lux"] = "", ["displayStatus"] = SystemStatus()["DisplayStatus"].ToString(), ["mageCRC"] = 0,
+                    ["door"] = "", ["lux"] = "", ["displayStatus"] = status["DisplayStatus"].ToString(), ["mageCRC"] = 0,
                 },
             };
             report["ScreenReport"] = new JObject
             {
-                ["Hub"] = new JObject { ["hubRow"] = hubs.Count, ["hubMaxTemperature"] = SystemStatus()["Temperature"].ToString(), ["hubMinTemperature"] = SystemStatus()["Temperature"].ToString() },
+                ["Hub"] = new JObject { ["hubRow"] = hubs.Count, ["hubMaxTemperature"] = status["Temperature"].ToString(), ["hubMinTemperature"] = status["Temperature"].ToString() },
                 ["Module"] = new JObject { ["moduleRow"] = mods.Count },
                 ["fan"] = new JObject { ["fanRow"] = fans.Count },
             };

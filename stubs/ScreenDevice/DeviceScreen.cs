@@ -81,10 +81,9 @@ namespace ScreenDevice
             };
         }
 
-        /// <summary>Hubs or fans of the current layout (backup ports left out), in layout order.</summary>
-        private IEnumerable<Part> Components(string kind)
+        /// <summary>Every component of the current layout (backup ports left out), in layout order, with its LDU and port.</summary>
+        private IEnumerable<(JToken Ldu, JToken Port, JToken Cmp)> LayoutComponents()
         {
-            int index = 0;
             foreach (JToken ldu in (P(P(layout, "Layout"), "ScreenLdus") as JArray) ?? new JArray())
             {
                 foreach (JToken port in (P(ldu, "LduPorts") as JArray) ?? new JArray())
@@ -92,15 +91,30 @@ namespace ScreenDevice
                     if (Int(P(port, "BackupInfo"), "IsBackup") == 1) continue;
                     foreach (JToken cmp in (P(port, "ComponentList") as JArray) ?? new JArray())
                     {
-                        if (!string.Equals(Str(cmp, "CmpType"), kind, StringComparison.OrdinalIgnoreCase)) continue;
-                        yield return new Part
-                        {
-                            Kind = kind, Port = Int(port, "PortNo"), HubId = Int(cmp, "CmpAddr"), Id = Int(cmp, "CmpAddr"), Index = index++,
-                            X = Int(ldu, "LduX") + Int(port, "PortX") + Int(cmp, "PosX"), Y = Int(ldu, "LduY") + Int(port, "PortY") + Int(cmp, "PosY"),
-                            Width = Int(cmp, "ModuleWidth"), Height = Int(cmp, "ModuleHeight"),
-                        };
+                        yield return (ldu, port, cmp);
                     }
                 }
+            }
+        }
+
+        private static bool IsKind(JToken cmp, string kind)
+        {
+            return string.Equals(Str(cmp, "CmpType"), kind, StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>Hubs or fans of the current layout (backup ports left out), in layout order.</summary>
+        private IEnumerable<Part> Components(string kind)
+        {
+            int index = 0;
+            foreach (var (ldu, port, cmp) in LayoutComponents())
+            {
+                if (!IsKind(cmp, kind)) continue;
+                yield return new Part
+                {
+                    Kind = kind, Port = Int(port, "PortNo"), HubId = Int(cmp, "CmpAddr"), Id = Int(cmp, "CmpAddr"), Index = index++,
+                    X = Int(ldu, "LduX") + Int(port, "PortX") + Int(cmp, "PosX"), Y = Int(ldu, "LduY") + Int(port, "PortY") + Int(cmp, "PosY"),
+                    Width = Int(cmp, "ModuleWidth"), Height = Int(cmp, "ModuleHeight"),
+                };
             }
         }
 
@@ -109,25 +123,18 @@ namespace ScreenDevice
         {
             int index = 0;
             List<Part> hubs = Components("Hub").ToList();
-            foreach (JToken ldu in (P(P(layout, "Layout"), "ScreenLdus") as JArray) ?? new JArray())
+            foreach (var (ldu, port, cmp) in LayoutComponents())
             {
-                foreach (JToken port in (P(ldu, "LduPorts") as JArray) ?? new JArray())
+                if (!IsKind(cmp, "Hub")) continue;
+                Part hub = hubs.First(h => h.Port == Int(port, "PortNo") && h.HubId == Int(cmp, "CmpAddr"));
+                foreach (JToken m in (P(cmp, "ModuleList") as JArray) ?? new JArray())
                 {
-                    if (Int(P(port, "BackupInfo"), "IsBackup") == 1) continue;
-                    foreach (JToken cmp in (P(port, "ComponentList") as JArray) ?? new JArray())
+                    if (Int(m, "InUsed", 1) == 0) continue;
+                    yield return new Part
                     {
-                        if (!string.Equals(Str(cmp, "CmpType"), "Hub", StringComparison.OrdinalIgnoreCase)) continue;
-                        Part hub = hubs.First(h => h.Port == Int(port, "PortNo") && h.HubId == Int(cmp, "CmpAddr"));
-                        foreach (JToken m in (P(cmp, "ModuleList") as JArray) ?? new JArray())
-                        {
-                            if (Int(m, "InUsed", 1) == 0) continue;
-                            yield return new Part
-                            {
-                                Kind = "Module", Port = hub.Port, HubId = hub.HubId, Id = Int(m, "ModuleId"), Index = index++,
-                                X = hub.X + Int(m, "PosX"), Y = hub.Y + Int(m, "PosY"), Width = hub.Width, Height = hub.Height,
-                            };
-                        }
-                    }
+                        Kind = "Module", Port = hub.Port, HubId = hub.HubId, Id = Int(m, "ModuleId"), Index = index++,
+                        X = hub.X + Int(m, "PosX"), Y = hub.Y + Int(m, "PosY"), Width = hub.Width, Height = hub.Height,
+                    };
                 }
             }
         }

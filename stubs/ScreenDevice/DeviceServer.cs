@@ -154,14 +154,7 @@ namespace ScreenDevice
         #region HTTP
         private async Task Handle(HttpContext ctx)
         {
-            lock (sync)
-            {
-                if (DateTime.Now < downUntil)
-                {
-                    ctx.Abort();
-                    return;
-                }
-            }
+            if (Down(ctx)) return;
             string group = (string)ctx.Request.RouteValues["group"];
             string cmd = ctx.Request.Query["cmd"];
             string key = ctx.Request.Query["key"];
@@ -250,15 +243,26 @@ namespace ScreenDevice
             return new Reply(KOk, new JObject { ["Token"] = token });
         }
 
+        /// <summary>While the device reboots it answers nothing: the connection is dropped.</summary>
+        private bool Down(HttpContext ctx)
+        {
+            lock (sync)
+            {
+                if (DateTime.Now < downUntil)
+                {
+                    ctx.Abort();
+                    return true;
+                }
+            }
+            return false;
+        }
+
         /// <summary>Plain files the device offers for download: backups and exported logs.</summary>
         private async Task Download(HttpContext ctx)
         {
             string rel = (string)ctx.Request.RouteValues["path"] ?? "";
             string full = Resolve(rel);
-            lock (sync)
-            {
-                if (DateTime.Now < downUntil) { ctx.Abort(); return; }
-            }
+            if (Down(ctx)) return;
             if (full == null || !(rel.StartsWith("backups/") || rel.StartsWith("logs/")))
             {
                 ctx.Response.StatusCode = 404;
@@ -411,7 +415,7 @@ namespace ScreenDevice
         {
             return new JObject
             {
-                ["Temperature"] = 30 + Int(GetSetting("brightness", () => new JObject()), "bri") / 20,
+                ["Temperature"] = 30 + Bright() / 20,
                 ["DisplayStatus"] = (int)system["TestMode"] == 0 ? 1 : 2, ["TestMode"] = system["TestMode"],
                 ["WarnNum"] = statusLog.Count(l => (string)l["EventLevel"] == "Warning"),
                 ["ErrorNum"] = statusLog.Count(l => (string)l["EventLevel"] == "Error"),

@@ -250,6 +250,12 @@ namespace iText.Layout.Element
             _column += colspan;
         }
 
+        /// <summary>Whether a placed cell spans this place.</summary>
+        public bool Covers(int row, int column)
+        {
+            return _taken.Contains((row, column));
+        }
+
         public void StartNewRow()
         {
             if (_column > 0)

@@ -94,27 +94,16 @@ namespace iText.Layout
         private static void AddRows(MigraTable pdfTable, CellGrid grid, float? fontSize, double[] columnWidths, bool heading)
         {
             var firstRow = pdfTable.Rows.Count;
-            var covered = new bool[grid.RowCount, columnWidths.Length];
             for (int i = 0; i < grid.RowCount; i++)
             {
                 pdfTable.AddRow().HeadingFormat = heading;
-            }
-            foreach (var placed in grid.Cells)
-            {
-                for (int r = placed.Row; r < placed.Row + placed.Rowspan; r++)
-                {
-                    for (int c = placed.Column; c < placed.Column + placed.Colspan; c++)
-                    {
-                        covered[r, c] = true;
-                    }
-                }
             }
             //places no cell was put in stay blank, without borders
             for (int r = 0; r < grid.RowCount; r++)
             {
                 for (int c = 0; c < columnWidths.Length; c++)
                 {
-                    if (!covered[r, c])
+                    if (!grid.Covers(r, c))
                     {
                         pdfTable.Rows[firstRow + r].Cells[c].Borders.Visible = false;
                     }
