@@ -209,24 +209,7 @@ namespace zalbeNia.ViewModel.Advance
         public void RefreshControl()
         {
             RefreshBrightness();
-            var schedules = MagerScreenManage.Instance.GetCurrentScreenConfig()?.PowerConfig?.Schedules;
-            PowerScheduleList.Clear();
-            for (int i = 0; i < 8; i++)
-            {
-                PowerScheduleDto item;
-                if (schedules != null && i < schedules.Count)
-                {
-                    item = new PowerScheduleDto(schedules[i]);
-                }
-                else
-                {
-                    item = new PowerScheduleDto();
-                    item.OnDate = item.EndDate = DateTime.Today;
-                    item.StartTime = 0;
-                    item.EndTime = 2359;
-                }
-                PowerScheduleList.Add(item);
-            }
+            PowerScheduleVm.LoadSchedules(PowerScheduleList);
             OnPropertyChanged(string.Empty);
             DrawTriangle?.Invoke(this, EventArgs.Empty);
         }
@@ -265,18 +248,7 @@ namespace zalbeNia.ViewModel.Advance
                         ret = SetBrightValue();
                         break;
                     case 2:
-                        {
-                            var param = new JalnoRoSetPowerScheduleParam
-                            {
-                                Schedules = PowerScheduleList.Where(t => t.IsEnable).Select(t => t.ToModel()).ToList()
-                            };
-                            var result = MainHttpMethod.Instance.SetPowerSchedule(param);
-                            ret = (EErrorCode)result.ErrorCode;
-                            if (ret == EErrorCode.Success)
-                            {
-                                config.PowerConfig.Schedules = result.ReturnData?.Schedules ?? param.Schedules;
-                            }
-                        }
+                        ret = PowerScheduleVm.SendSchedules(PowerScheduleList);
                         break;
                     case 3:
                         {

@@ -7,17 +7,17 @@ using zalbeNia.ViewModel.Dtos;
 namespace zalbeNia.ViewModel
 {
     /// <summary>
-    /// 告警规则：在给定的Frame中切换规则列表页和规则详情页
+    /// 规则页：在给定的Frame中切换规则列表页和规则详情页
     /// </summary>
-    public class WarningRuleVm : ViewModelBase
+    public abstract class RuleFrameVm : ViewModelBase
     {
-        private readonly Frame _mainFrame;
-        private readonly ConfigRuleListPage _listPage;
+        protected readonly Frame _mainFrame;
+        protected readonly ConfigRuleListPage _listPage;
 
-        public WarningRuleVm(Frame mainConfig)
+        protected RuleFrameVm(Frame mainConfig, int configType)
         {
             _mainFrame = mainConfig;
-            _listPage = new ConfigRuleListPage(1);
+            _listPage = new ConfigRuleListPage(configType);
             _listPage.ShowDetail = ShowDetail;
             _mainFrame.Navigate(_listPage);
         }
@@ -25,7 +25,32 @@ namespace zalbeNia.ViewModel
         /// <summary>
         /// 新增/编辑/查看规则
         /// </summary>
-        private void ShowDetail(int configType, EOperationType operType, ConfigRuleItemDto item)
+        protected abstract void ShowDetail(int configType, EOperationType operType, ConfigRuleItemDto item);
+
+        /// <summary>
+        /// 返回列表页并刷新
+        /// </summary>
+        protected void BackHome(bool refresh)
+        {
+            _mainFrame.Navigate(_listPage);
+            (_listPage.DataContext as ConfigListPageVm).QueryData((_listPage.DataContext as ConfigListPageVm).CurrentIndex);
+            (_listPage.DataContext as ConfigListPageVm).RefreshData();
+        }
+    }
+
+    /// <summary>
+    /// 告警规则
+    /// </summary>
+    public class WarningRuleVm : RuleFrameVm
+    {
+        public WarningRuleVm(Frame mainConfig) : base(mainConfig, 1)
+        {
+        }
+
+        /// <summary>
+        /// 新增/编辑/查看规则
+        /// </summary>
+        protected override void ShowDetail(int configType, EOperationType operType, ConfigRuleItemDto item)
         {
             var page = new WarningRulePage();
             if (item != null)
@@ -35,38 +60,21 @@ namespace zalbeNia.ViewModel
             page.BackHome = BackHome;
             _mainFrame.Navigate(page);
         }
-
-        /// <summary>
-        /// 返回列表页并刷新
-        /// </summary>
-        private void BackHome(bool refresh)
-        {
-            _mainFrame.Navigate(_listPage);
-            (_listPage.DataContext as ConfigListPageVm).QueryData((_listPage.DataContext as ConfigListPageVm).CurrentIndex);
-            (_listPage.DataContext as ConfigListPageVm).RefreshData();
-        }
     }
 
     /// <summary>
-    /// 高级规则（亮度/开关调度）：在给定的Frame中切换规则列表页和规则详情页
+    /// 高级规则（亮度/开关调度）
     /// </summary>
-    public class AdvanceRuleVm : ViewModelBase
+    public class AdvanceRuleVm : RuleFrameVm
     {
-        private readonly Frame _mainFrame;
-        private readonly ConfigRuleListPage _listPage;
-
-        public AdvanceRuleVm(Frame mainConfig)
+        public AdvanceRuleVm(Frame mainConfig) : base(mainConfig, (int)EConfigType.RulePara)
         {
-            _mainFrame = mainConfig;
-            _listPage = new ConfigRuleListPage((int)EConfigType.RulePara);
-            _listPage.ShowDetail = ShowDetail;
-            _mainFrame.Navigate(_listPage);
         }
 
         /// <summary>
         /// 新增/编辑/查看规则
         /// </summary>
-        private void ShowDetail(int configType, EOperationType operType, ConfigRuleItemDto item)
+        protected override void ShowDetail(int configType, EOperationType operType, ConfigRuleItemDto item)
         {
             var page = new AdvanceRulePage();
             if (item != null)
@@ -75,16 +83,6 @@ namespace zalbeNia.ViewModel
             }
             page.BackHome = BackHome;
             _mainFrame.Navigate(page);
-        }
-
-        /// <summary>
-        /// 返回列表页并刷新
-        /// </summary>
-        private void BackHome(bool refresh)
-        {
-            _mainFrame.Navigate(_listPage);
-            (_listPage.DataContext as ConfigListPageVm).QueryData((_listPage.DataContext as ConfigListPageVm).CurrentIndex);
-            (_listPage.DataContext as ConfigListPageVm).RefreshData();
         }
     }
 }

@@ -13,92 +13,18 @@ namespace zalbeNia.ViewModel
     /// <summary>
     /// 模块克隆
     /// </summary>
-    public class ModuleCloneVm : ViewModelBase
+    public class ModuleCloneVm : HubCloneVm
     {
-        private string _title;
-        public string Title
-        {
-            get { return _title; }
-            set
-            {
-                _title = value;
-                OnPropertyChanged("Title");
-            }
-        }
-
-        private ObservableCollection<CmbBindingModel> _srcList;
-        public ObservableCollection<CmbBindingModel> SrcList
-        {
-            get { return _srcList; }
-            set
-            {
-                _srcList = value;
-                OnPropertyChanged("SrcList");
-            }
-        }
-        private CmbBindingModel _selectSrc;
-        public CmbBindingModel SrcModule
-        {
-            get { return _selectSrc; }
-            set
-            {
-                _selectSrc = value;
-                OnPropertyChanged("SrcModule");
-            }
-        }
-        public PopupTreeVm DstTree { get; set; }
-
-        private ObservableCollection<CmbBindingModel> _fileTypeList;
-        public ObservableCollection<CmbBindingModel> FileTypeList
-        {
-            get { return _fileTypeList; }
-            set
-            {
-                _fileTypeList = value;
-                OnPropertyChanged("FileTypeList");
-            }
-        }
-
-        /// <summary>
-        /// 拷贝任务编号
-        /// </summary>
-        public long CloneTaskId { get; set; }
-
-        /// <summary>
-        /// 拷贝任务执行率
-        /// </summary>
-        public int CloneRate { get; set; }
-
-        public ModuleCloneVm()
+        public ModuleCloneVm() : base(EMagerComponentType.Module)
         {
             Title = ResourceHelper.GetString("Key_模块克隆");
-            SrcList = new ObservableCollection<CmbBindingModel>();
-            FileTypeList = new ObservableCollection<CmbBindingModel>();
-            DstTree = new PopupTreeVm();
             DstTree.IsTile = true;
-            CloneTaskId = 0;
-        }
-
-        /// <summary>
-        /// 加载设置项
-        /// </summary>
-        public void InitOptions()
-        {
-            FileTypeList.Clear();
-            string[] keys = { "Key_CPU", "Key_FPGA", "Key_GAM", "Key_CFG", "Key_DRV", "Key_BRI", "Key_MOD", "Key_STA", "Key_PIX", "Key_IFO", "Key_ALL" };
-            for (int i = 0; i < keys.Length; i++)
-            {
-                FileTypeList.Add(new CmbBindingModel { DisplayName = ResourceHelper.GetString(keys[i]), OptionValue = i + 1 });
-            }
-            FileTypeList.Add(new CmbBindingModel { DisplayName = ResourceHelper.GetString("Key_ORG"), OptionValue = 15 });
-            FileTypeList.Add(new CmbBindingModel { DisplayName = ResourceHelper.GetString("Key_DST"), OptionValue = 16 });
-            InitCmpTrees();
         }
 
         /// <summary>
         /// 加载模块树形图
         /// </summary>
-        public void InitCmpTrees()
+        public override void InitCmpTrees()
         {
             SrcList.Clear();
             DstTree.TreeData.Clear();
@@ -139,7 +65,7 @@ namespace zalbeNia.ViewModel
         }
 
         #region 任务执行功能
-        public EErrorCode DoClone()
+        public override EErrorCode DoClone()
         {
             EErrorCode errorCode = EErrorCode.Success;
             int fileType = 0;

@@ -51,8 +51,16 @@ namespace zalbeNia.ViewModel
         /// </summary>
         public void RefreshPowerSchedule()
         {
+            LoadSchedules(PowerScheduleList);
+        }
+
+        /// <summary>
+        /// 用当前屏幕的配置填充8条规则（不足的以默认规则补齐）
+        /// </summary>
+        internal static void LoadSchedules(ObservableCollection<PowerScheduleDto> list)
+        {
             var schedules = MagerScreenManage.Instance.GetCurrentScreenConfig()?.PowerConfig?.Schedules;
-            PowerScheduleList.Clear();
+            list.Clear();
             for (int i = 0; i < 8; i++)
             {
                 PowerScheduleDto item;
@@ -67,7 +75,7 @@ namespace zalbeNia.ViewModel
                     item.StartTime = 0;
                     item.EndTime = 2359;
                 }
-                PowerScheduleList.Add(item);
+                list.Add(item);
             }
         }
 
@@ -79,20 +87,9 @@ namespace zalbeNia.ViewModel
             EErrorCode ret = EErrorCode.Success;
             try
             {
-                JalnoRoSetPowerScheduleParam param = new JalnoRoSetPowerScheduleParam();
-                param.Schedules = new List<CzSchedulePowerRule>();
-                foreach (var item in PowerScheduleList)
-                {
-                    if (item.IsEnable)
-                    {
-                        param.Schedules.Add(item.ToModel());
-                    }
-                }
-                var result = MainHttpMethod.Instance.SetPowerSchedule(param);
-                ret = (EErrorCode)result.ErrorCode;
+                ret = SendSchedules(PowerScheduleList);
                 if (ret == EErrorCode.Success)
                 {
-                    MagerScreenManage.Instance.GetCurrentScreenConfig().PowerConfig.Schedules = result.ReturnData?.Schedules ?? param.Schedules;
                     IsEdit = false;
                 }
             }
@@ -100,6 +97,29 @@ namespace zalbeNia.ViewModel
             {
                 LogHelper.Error("ChangePowerSchedule", ex);
                 ret = EErrorCode.Error;
+            }
+            return ret;
+        }
+
+        /// <summary>
+        /// 下发启用的规则，成功后存入当前屏幕配置
+        /// </summary>
+        internal static EErrorCode SendSchedules(IEnumerable<PowerScheduleDto> list)
+        {
+            JalnoRoSetPowerScheduleParam param = new JalnoRoSetPowerScheduleParam();
+            param.Schedules = new List<CzSchedulePowerRule>();
+            foreach (var item in list)
+            {
+                if (item.IsEnable)
+                {
+                    param.Schedules.Add(item.ToModel());
+                }
+            }
+            var result = MainHttpMethod.Instance.SetPowerSchedule(param);
+            EErrorCode ret = (EErrorCode)result.ErrorCode;
+            if (ret == EErrorCode.Success)
+            {
+                MagerScreenManage.Instance.GetCurrentScreenConfig().PowerConfig.Schedules = result.ReturnData?.Schedules ?? param.Schedules;
             }
             return ret;
         }

@@ -159,7 +159,7 @@ namespace zalbeNia.ViewModel
         /// <summary>
         /// 加载模块树形图
         /// </summary>
-        public void InitCmpTrees()
+        public virtual void InitCmpTrees()
         {
             SrcList.Clear();
             DstTree.TreeData.Clear();
@@ -253,7 +253,7 @@ namespace zalbeNia.ViewModel
         }
 
         #region 任务执行功能
-        public EErrorCode DoClone()
+        public virtual EErrorCode DoClone()
         {
             EErrorCode errorCode = EErrorCode.NoError;
             // 读取设置项
