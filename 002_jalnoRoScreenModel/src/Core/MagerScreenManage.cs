@@ -42,7 +42,7 @@ namespace jalnoRo.ScreenModel
             BackAstDownSpeed = new QueueLength<int>(60);
             BackAstUpSpeed = new QueueLength<int>(60);
             Version version = (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Version;
-            Version = version == null ? "1.0.0" : version.ToString(3);
+            Version = version == null ? "1.0.0.0" : version.ToString();
         }
 
         #region 属性

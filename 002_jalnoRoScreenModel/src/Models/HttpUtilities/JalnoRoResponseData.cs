@@ -116,6 +116,7 @@ namespace jalnoRo.ScreenModel.Models.HttpUtilities
     public class GetSystemInfoResponseData
     {
         public string MacAddr { get; set; }
+        public string SignName { get; set; }
     }
 
     /// <summary>

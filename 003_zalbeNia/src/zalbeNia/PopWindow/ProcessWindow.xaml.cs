@@ -53,6 +53,10 @@ namespace zalbeNia.PopWindow
             if (rst == EErrorCode.Success)
             {
                 vm.SetCurrenProgrss(100);
+                if (!string.IsNullOrEmpty(vm.TipMessage))
+                {
+                    MsgBoxHelper.WarningBox(this, vm.TipMessage);
+                }
             }
             else
             {

@@ -1282,7 +1282,7 @@ namespace zalbeNia.View
                     //测试远程协助服务器的速度
                     var rst = _viewModel.TestAssistServerSpeed(out var suc);
                     //查询远程协助相关数据
-                    if (_viewModel.QueryAssistData(out var hasCalling, out var hasDisconnect) == EErrorCode.EErrorCode_NONE)
+                    if (_viewModel.QueryAssistData(out var hasCalling, out var hasAccept) == EErrorCode.EErrorCode_NONE)
                     {
                         if (hasCalling)
                         {
@@ -1293,8 +1293,8 @@ namespace zalbeNia.View
                             _assistBgWorker.ReportProgress(2);
                         }
 
-                        //远程协助记录已终止 刷新当前界面
-                        if (hasDisconnect)
+                        //收到远程协助请求 刷新当前界面
+                        if (hasAccept)
                         {
                             _assistBgWorker.ReportProgress(4);
                         }
@@ -1342,6 +1342,7 @@ namespace zalbeNia.View
             if (value == 4)
             {
                 ScreenConnectRefresh();
+                MsgBoxHelper.ShowNoticeBox(Window.GetWindow(this), EMessageCode.EMessageCode_NewScreen);
             }
 
             if (value == 3)

@@ -189,7 +189,7 @@ namespace zalbeNia.ViewModel.Advance
         /// </summary>
         public void FetchData()
         {
-            MainHttpMethod.Instance.RefreshSystemSetting(0, out _);
+            MainHttpMethod.Instance.RefreshSystemSetting(SettingType, out _);
             InitData(false);
         }
 
@@ -208,6 +208,8 @@ namespace zalbeNia.ViewModel.Advance
             {
                 InEdit = false;
             }
+
+            SystemName = MagerScreenManage.Instance.GetCurrentSign()?.GetMainSystemInfo()?.SystemInfo?.SignName;
 
             var cloud = config.CloudConfig ?? new CzCloudConfig();
             CloudEnable = cloud.Enable == 1;
@@ -298,6 +300,10 @@ namespace zalbeNia.ViewModel.Advance
                             var task = MainHttpMethod.Instance.SetSystemInfo(new JalnoRoSetSystemInfoParam { SignName = SystemName });
                             task.Wait();
                             ret = task.Result;
+                            if (ret == EErrorCode.Success)
+                            {
+                                MainHttpMethod.Instance.RefreshSystemSetting(1, out _);
+                            }
                         }
                         break;
                     case 2:

@@ -615,6 +615,8 @@ namespace zalbeNia.ViewModel
                     currRate = this._progressRate + rateBeginWith;
                     cb?.Invoke(null, new ProgressChangedEventArgs(currRate, null));
                 }
+
+                TipMessage = errMessage.ToString();
             }
 
             return rtn;
@@ -688,6 +690,8 @@ namespace zalbeNia.ViewModel
                     currRate = this._progressRate + rateBeginWith;
                     cb?.Invoke(null, new ProgressChangedEventArgs(currRate, null));
                 }
+
+                TipMessage = errMessage.ToString();
             }
 
             return rtn;
@@ -827,6 +831,8 @@ namespace zalbeNia.ViewModel
                     currRate = this._progressRate + rateBeginWith;
                     cb?.Invoke(null, new ProgressChangedEventArgs(currRate, null));
                 }
+
+                TipMessage = errMessage.ToString();
             }
 
             return rtn;
