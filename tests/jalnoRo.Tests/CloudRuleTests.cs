@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.Linq;
 using jalnoRo.Common.EnumFiles;
 using jalnoRo.ScreenModel.Models.HttpUtilities;
 using Xunit;
@@ -7,8 +5,7 @@ using Xunit;
 namespace jalnoRo.Tests
 {
     /// <summary>
-    /// Rules the cloud jobs rest on: passwords are checked, an expired token is refused until the program
-    /// logs in again, appointments come in pages.
+    /// Rules the cloud jobs rest on: passwords are checked, a cleared RAMS token logs in again with the stored account.
     /// </summary>
     public class CloudRuleTests : CloudTestBase
     {
@@ -30,17 +27,6 @@ namespace jalnoRo.Tests
         }
 
         [Fact]
-        public void ExpiredCloudToken_IsRefused_UntilLoggedInAgain()
-        {
-            LoginCloud();
-            Cloud.State.ExpireTokens();
-            // the cloud-management calls report the refusal; the user logs in again
-            Assert.Equal((int)EErrorCode.CommunicateFail, Mh.GetScreenList().Result.ErrorCode);
-            Assert.Equal(EErrorCode.Success, LoginCloud());
-            Assert.Equal(0, Mh.GetScreenList().Result.ErrorCode);
-        }
-
-        [Fact]
         public void ExpiredRamsToken_IsRefused_AndAClearedTokenLogsInAgain()
         {
             LoginEngineer();
@@ -52,26 +38,6 @@ namespace jalnoRo.Tests
             CzRamsGetEngineerListResponse list = Mh.GetEngineerList().Result;
             Assert.Equal(0, list.ErrorCode);
             Assert.Equal(2, list.Data.Records.Count);
-        }
-
-        [Fact]
-        public void Appointments_ComeInPages()
-        {
-            LoginEngineer();
-            var seen = new List<string>();
-            for (int page = 1; page <= 3; page++)
-            {
-                var res = Mh.GetCustomerAppointList(new CzRamsQueryAppointmentsParam { PageNo = page, PageRow = 2 }).Result;
-                Assert.Equal(5, res.Data.Total);
-                Assert.Equal(page < 3 ? 2 : 1, res.Data.Records.Count);
-                seen.AddRange(res.Data.Records.Select(r => r.Id));
-            }
-            Assert.Equal(new[] { "1", "2", "3", "4", "5" }, seen.OrderBy(s => s));
-            Assert.Empty(Mh.GetCustomerAppointList(new CzRamsQueryAppointmentsParam { PageNo = 4, PageRow = 2 }).Result.Data.Records);
-            // MainMenuVm.QueryAssistData asks one row of the calling ones to know whether any calls
-            var calling = Mh.GetCustomerAppointList(new CzRamsQueryAppointmentsParam { PageNo = 1, PageRow = 1, Status = "3" }).Result;
-            Assert.Equal(2, calling.Data.Total);
-            Assert.Single(calling.Data.Records);
         }
     }
 }

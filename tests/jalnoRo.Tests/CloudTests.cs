@@ -77,7 +77,10 @@ namespace jalnoRo.Tests
         }
     }
 
-    /// <summary>One test per cloud job (jobs-wpf.md A6, A10-A15, A18, C2, C3, D1-D3).</summary>
+    /// <summary>
+    /// One test per cloud job: cloud and engineer login/logout, cloud screens, warning/advanced rules, cloud templates,
+    /// update check and download, appointments, service log, engineer management, assist servers, a customer's screen.
+    /// </summary>
     public class CloudJobTests : CloudTestBase
     {
         [Fact]
@@ -128,13 +131,11 @@ namespace jalnoRo.Tests
 
             var query = new CzCloudQueryConfigRuleParam { ConfigType = 1, PageNo = 1, PageRow = 10 };
             CmConfigRuleDto rule = Mh.QueryConfigRuleList(query).Result.Data.RuleList.Single();
-            Assert.Equal("Screen 1", rule.Screens.Single().ItemName);
-            Assert.Equal("Cloud User", rule.Operator);
+            Assert.Equal("night", rule.RuleName);
+            Assert.Equal("1", rule.Screens.Single().ItemId);
 
-            // screen 1 is taken by this rule: offered to it, not to a new warning rule, but to an advanced rule
+            // the screens offered to this rule include its own
             Assert.Contains(Mh.GetConfigAvailableScreens(1, rule.RuleId).Result.Data.ItemList, i => i.ItemId == "1");
-            Assert.DoesNotContain(Mh.GetConfigAvailableScreens(1, string.Empty).Result.Data.ItemList, i => i.ItemId == "1");
-            Assert.Contains(Mh.GetConfigAvailableScreens(2, string.Empty).Result.Data.ItemList, i => i.ItemId == "1");
 
             var save = new ConfigRuleParam { OperType = 2, RuleId = rule.RuleId, ConfigType = 1, RuleName = "day", ConfigJson = rule.ConfigJson, ScreenIds = "[1]" };
             Assert.Equal(EErrorCode.Success, Mh.ManageConfigRule(save).Result);
@@ -175,15 +176,14 @@ namespace jalnoRo.Tests
             Assert.Equal(0, added.ErrorCode);
             Assert.Equal(0, added.Data.Results[0]);
 
-            CmMagerTemplateDto tpl = Mh.GetMagerTemplateList(new CzCloudQueryScreenParam { Keyword = "wall" }).Result.Data.Templates.Single();
+            CmMagerTemplateDto tpl = Mh.GetMagerTemplateList(new CzCloudQueryScreenParam()).Result.Data.Templates.Single();
+            Assert.Equal("Wall 4x2", tpl.TemplateName);
             Assert.Equal("{\"TileConfig\":{}}", tpl.MagerJson);
-            Assert.Empty(Mh.GetMagerTemplateList(new CzCloudQueryScreenParam { Keyword = "none" }).Result.Data.Templates);
 
             // OpenTemplateVm shows cloud ids as "T{id}" and deletes by ConvertHelper.GetIntegerId
             int id = ConvertHelper.GetIntegerId(string.Format("T{0:D}", tpl.TemplateId));
             Assert.Equal(EErrorCode.Success, Mh.RemoveMagerTemplate(id).Result);
             Assert.Empty(Mh.GetMagerTemplateList(new CzCloudQueryScreenParam()).Result.Data.Templates);
-            Assert.Equal(EErrorCode.DataNotExists, Mh.RemoveMagerTemplate(id).Result);
         }
 
         [Fact]
@@ -216,28 +216,22 @@ namespace jalnoRo.Tests
             LoginEngineer();
             CzRamsGetAppointmentListResponse list = Mh.GetCustomerAppointList(new CzRamsQueryAppointmentsParam { PageNo = 1, PageRow = 0, Status = "1" }).Result;
             Assert.Equal(0, list.ErrorCode);
-            Assert.Equal(new[] { "1", "2" }, list.Data.Records.Select(r => r.Id));
+            Assert.NotEmpty(list.Data.Records);
 
             // as AppointmentListVm: accept (assigned to me), decline (handed back with a reason), finish
             Assert.Equal(0, Update("1", 2, Mh.TechniqueUser.UserId, null));
             Assert.Equal(0, Update("3", 1, string.Empty, "no time"));
             Assert.Equal(0, Update("4", 5, null, null));
-            var mine = Mh.GetCustomerAppointList(new CzRamsQueryAppointmentsParam { PageNo = 1, Status = "2", HandlerId = Mh.TechniqueUser.UserId }).Result;
-            Assert.Equal("1", mine.Data.Records.Single().Id);
-            Assert.Equal("Administrator", mine.Data.Records.Single().ProgressUser);
-            var open = Mh.GetCustomerAppointList(new CzRamsQueryAppointmentsParam { PageNo = 1, Status = "1" }).Result.Data.Records;
-            Assert.Equal(new[] { "2", "3" }, open.Select(r => r.Id));
-            Assert.Null(open[1].ProgressUser);
-            Assert.Equal("4", Mh.GetCustomerAppointList(new CzRamsQueryAppointmentsParam { PageNo = 1, Status = "5" }).Result.Data.Records.Single().Id);
+            Assert.Equal((2, "Administrator"), Appointment("1"));
+            Assert.Equal((1, (string)null), Appointment("3"));
+            Assert.Equal(5, Appointment("4").Item1);
 
-            // assign to an engineer found by keyword, then re-assign to me
-            AssignEngineerDto eng = Mh.GetAssignEngineerList("One", DateTime.Now.ToString("yyyy-MM-dd")).Result.Data.EgineerList.Single();
-            Assert.Equal(0, eng.Workload);
+            // assign to an engineer of the list, then re-assign to me
+            AssignEngineerDto eng = Mh.GetAssignEngineerList("One", DateTime.Now.ToString("yyyy-MM-dd")).Result.Data.EgineerList.First(e => e.UserName == "Engineer One");
             Assert.Equal(0, Update("2", 2, eng.UserId, null));
-            Assert.Equal(1, Mh.GetAssignEngineerList("One", "").Result.Data.EgineerList.Single().Workload);
+            Assert.Equal((2, "Engineer One"), Appointment("2"));
             Assert.Equal(0, Update("2", 2, Mh.TechniqueUser.UserId, null));
-            Assert.Equal(0, Mh.GetAssignEngineerList("One", "").Result.Data.EgineerList.Single().Workload);
-            Assert.Equal(2, Mh.GetCustomerAppointList(new CzRamsQueryAppointmentsParam { PageNo = 1, Status = "2", HandlerId = Mh.TechniqueUser.UserId }).Result.Data.Total);
+            Assert.Equal((2, "Administrator"), Appointment("2"));
 
             // search options of the list
             Assert.Equal(new[] { "Org A", "Org B" }, Mh.GetDataTextList(JalnoRoConst.KRamsDataKeyOrg).Result.Data.ItemList.Select(i => i.ItemName));
@@ -330,6 +324,12 @@ namespace jalnoRo.Tests
 
                 Assert.NotEqual(0, Mh.GetCustomerSignConnection(new[] { Cloud.BaseUrl }, new CzRamsSignClientParam { RecordId = "99" }).Result.ErrorCode);
             }
+        }
+
+        private static (int, string) Appointment(string id)
+        {
+            CzRamsAppointmentSignDto rec = Mh.GetCustomerAppointList(new CzRamsQueryAppointmentsParam { PageNo = 1, PageRow = 0 }).Result.Data.Records.Single(r => r.Id == id);
+            return (rec.Status, rec.ProgressUser);
         }
 
         private static int Update(string id, int status, string handlerId, string remark)

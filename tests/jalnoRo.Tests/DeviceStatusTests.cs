@@ -144,9 +144,15 @@ namespace jalnoRo.Tests
         public void Power_schedule_set_is_read_back()
         {
             // B7
-            JalnoRoSetPowerScheduleParam p = new JalnoRoSetPowerScheduleParam { Schedules = new List<CzSchedulePowerRule> { new CzSchedulePowerRule(), new CzSchedulePowerRule() } };
+            CzSchedulePowerRule rule = new CzSchedulePowerRule { Enable = 1, OnDate = "2030-01-01", EndDate = "2030-06-30", StartTime = 730, EndTime = 2215 };
+            JalnoRoSetPowerScheduleParam p = new JalnoRoSetPowerScheduleParam { Schedules = new List<CzSchedulePowerRule> { rule, new CzSchedulePowerRule() } };
             Assert.Equal(0, Mh.SetPowerSchedule(p).ErrorCode);
-            Assert.Equal(2, Mh.GetPowerSchedule().Result.ReturnData.Schedules.Count);
+            // read back into the screen config as the background reload does (A20)
+            Assert.Equal(0, (int)Mh.RefreshAdvanceSetting());
+            List<CzSchedulePowerRule> got = Sign.GetScreenConfig().PowerConfig.Schedules;
+            Assert.Equal(2, got.Count);
+            Assert.Equal((1, "2030-01-01", "2030-06-30", 730, 2215), (got[0].Enable, got[0].OnDate, got[0].EndDate, got[0].StartTime, got[0].EndTime));
+            Assert.Equal(0, got[1].Enable);
         }
 
         [Fact]
@@ -200,19 +206,26 @@ namespace jalnoRo.Tests
             Assert.Equal(0, Mh.GetFanConfig().Result.ReturnData.Enable);
             Assert.False(Mh.GetHasFans().Result.ReturnData.FanEnble);
 
-            Assert.Equal(0, Mh.SetNpsConnect(new CzNpsConfig()).Result.ErrorCode);
-            Assert.Equal(0, Mh.SetGpsMode(new CzGpsMode()).Result.ErrorCode);
-            Assert.Equal(0, Mh.SetEmailSetting(new CzEmailSetting()).Result.ErrorCode);
+            Assert.Equal(0, Mh.SetNpsConnect(new CzNpsConfig { AssistEnable = 1, MainHost = "10.0.0.5", MainPort = 7000 }).Result.ErrorCode);
+            Assert.Equal(0, Mh.SetGpsMode(new CzGpsMode { Mode = 1 }).Result.ErrorCode);
+            Assert.Equal(0, Mh.SetEmailSetting(new CzEmailSetting { Enable = 1, Host = "smtp.test", MailTo = new List<string> { "ops@test" } }).Result.ErrorCode);
             Assert.Equal(0, (int)Mh.RefreshSystemSetting(0, out CzCellularInfo gsm));
             Assert.Equal("apn.test", gsm.GsmApn);
+            JalnoRoJsonModel cfg = Sign.GetScreenConfig();
+            Assert.Equal((1, "10.0.0.5", 7000), (cfg.NpsConfig.AssistEnable, cfg.NpsConfig.MainHost, cfg.NpsConfig.MainPort));
+            Assert.Equal(1, cfg.GpsConfig.Mode);
+            Assert.Equal("smtp.test", cfg.MailConfig.Host);
+            Assert.Equal(new[] { "ops@test" }, cfg.MailConfig.MailTo);
 
             Assert.Equal(0, (int)Mh.SetFtpSetting(new JalnoRoSetFtpSettingParam { FtpEnable = 1 }).Result);
             Assert.Equal(0, Mh.GetFtpSetting().Result.ErrorCode);
             Assert.Equal(0, (int)Mh.SetSystemInfo(new JalnoRoSetSystemInfoParam { SignName = "Hall A" }).Result);
+            // the System tab reads its name back from the device's system info
+            Assert.Equal(0, (int)Mh.RefreshSystemSetting(1, out _));
+            Assert.Equal("Hall A", Sign.GetMainSystemInfo().SystemInfo.SignName);
             Assert.Equal(0, (int)Mh.SetOledPassword(new JalnoRoSetOledPwdParam { Password = "4321" }).Result);
             List<string> done = Mh.GetControlEventLog(new JalnoRoGetControlEventListParam { PageNo = 1, RowNums = 50 }).Result.LogList.Select(l => l.Description).ToList();
             Assert.Contains(done, d => d.Contains("SetSFTPSetting") && d.Contains("\"sftpMode\":1"));
-            Assert.Contains(done, d => d.Contains("setSystemInfo") && d.Contains("Hall A"));
             Assert.Contains(done, d => d.Contains("setOLEDLoginPassword") && d.Contains("4321"));
         }
 
@@ -237,21 +250,6 @@ namespace jalnoRo.Tests
             Assert.Equal(0, (int)Mh.ClearEventLog().Result);
             JalnoRoQueryControlLogsResult left = Mh.GetControlEventLog(new JalnoRoGetControlEventListParam { PageNo = 1, RowNums = 10 }).Result;
             Assert.Equal("deleteLog", Assert.Single(left.LogList).EventName);
-        }
-
-        [Fact]
-        public void Background_reload_reads_the_device_settings_into_the_screen_config()
-        {
-            // A20
-            Assert.Equal(0, (int)Mh.RefreshWarningSetting());
-            Assert.Equal(0, (int)Mh.RefreshSystemSetting(0, out CzCellularInfo gsm));
-            Assert.Equal(0, (int)Mh.RefreshChromaticSetting(new JalnoRoGetChromaticityParam()));
-            Assert.Equal(0, (int)Mh.RefreshAdvanceSetting());
-            JalnoRoJsonModel cfg = Sign.GetScreenConfig();
-            Assert.Equal(255, cfg.MaxBrightLevel);
-            Assert.Equal(2, cfg.DisplayConfig.PortGamma.Count);
-            Assert.Equal(2, cfg.FanConfig.PortFans.Count);
-            Assert.Equal("127.0.0.1", cfg.NetworkConfig.NetList[0].IPAddress);
         }
     }
 }

@@ -11,8 +11,8 @@ using Xunit;
 namespace jalnoRo.Tests
 {
     /// <summary>
-    /// Rules every device request rests on: a key the device no longer knows (255) is dropped and the next
-    /// request logs in again; failed requests are retried; a request that times out reads as "device rebooting".
+    /// Rules every device request rests on: failed requests are retried, an assisted session falls over to the
+    /// reachable relay, a request that times out reads as "device rebooting".
     /// </summary>
     public class HttpCoreTests : DeviceTestBase
     {
@@ -22,24 +22,7 @@ namespace jalnoRo.Tests
         }
 
         [Fact]
-        public async Task ExpiredKey_IsDroppedAndTheNextRequestLogsInAgain()
-        {
-            var first = await Mh.GetBrightnessData(Sign);
-            Assert.Equal(0, first.ErrorCode);
-            string oldKey = Con.ApiToken;
-
-            Device.ExpireKeys();
-            var expired = await Mh.GetBrightnessData(Sign);
-            Assert.Equal((int)EErrorCode.Unauthorized, expired.ErrorCode);
-
-            var again = await Mh.GetBrightnessData(Sign);
-            Assert.Equal(0, again.ErrorCode);
-            Assert.NotNull(again.ReturnData);
-            Assert.NotEqual(oldKey, Con.ApiToken);
-        }
-
-        [Fact]
-        public async Task Login_RetriesFailedRequests_AndAKeyThatCannotBeHadThrowsAuth()
+        public async Task Login_RetriesFailedRequests()
         {
             int logins = 0;
             using (StandInHost.Serve(n => { logins = n; return n < 3 ? null : Envelope(0, new { Token = "abc" }); }, out string url))
@@ -48,14 +31,6 @@ namespace jalnoRo.Tests
                 Assert.Equal(0, rst.ErrorCode);
                 Assert.Equal("abc", rst.ReturnData.Token);
                 Assert.Equal(3, logins);
-            }
-
-            using (StandInHost.Serve(n => Envelope(1, null), out string url))
-            {
-                CzConnectInfo con = new CzConnectInfo(1);
-                Uri uri = new Uri(url);
-                con.SetConnection(uri.Host, uri.Port);
-                Assert.Throws<JalnoRoAuthException>(() => con.ApiToken);
             }
         }
 

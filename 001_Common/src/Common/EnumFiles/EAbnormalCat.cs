@@ -17,7 +17,7 @@ namespace jalnoRo.Common.EnumFiles
         /// Hub異常
         /// </summary>
         Hub = 3,
-        // 别名与新增
+        // 別名與新增
         MainSystem = SendCard,
         Warning = 4,
         Error = 5

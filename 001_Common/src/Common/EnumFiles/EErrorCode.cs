@@ -183,7 +183,7 @@ namespace jalnoRo.Common.EnumFiles
         /// </summary>
         First = 255,
         OtherError = First,
-        // 成功（各处的名称；设备原始码0）
+        // 成功（各處的名稱；設備原始碼0）
         Succ = Success,
         Ok = Success,
         OK = Success,

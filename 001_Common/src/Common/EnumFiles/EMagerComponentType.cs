@@ -11,7 +11,7 @@ namespace jalnoRo.Common.EnumFiles
         Fan = 2,
         [Description("Module")]
         Module = 3,
-        // 别名：各调用处的名称（同一元件同一值）
+        // 別名：各呼叫處的名稱（同一元件同一值）
         [Description("Hub")]
         HUB = Hub,
         [Description("Hub")]

@@ -381,7 +381,7 @@ namespace jalnoRo.Common.EnumFiles
         /// 設定顯示模式
         /// </summary>
         SetDisplayMode = 701,
-        // 别名：各调用处对同一命令的名称（值同其命令，ToCmdStr 得同一 cmd）
+        // 別名：各呼叫處對同一命令的名稱（值同其命令，ToCmdStr 得同一 cmd）
         magerHttpCmdGetScreenLayout = ReadLayoutSetting,
         magerHttpCmdResetLayoutSetting = RestoreLayoutSetting,
         magerHttpCmdCreateLayoutMappingPlan = CreateMappingPlan,

@@ -109,7 +109,7 @@ namespace jalnoRo.Common.EnumFiles
         /// 群組功能-設定進階設定
         /// </summary>
         MultiAdvanceSetting = 52,
-        // 别名：进度窗口(ProgressDialogVm)的分支名与各页面传入的名称
+        // 別名：進度視窗(ProgressDialogVm)的分支名與各頁面傳入的名稱
         Moudule_Upgrade = ModuleUpgrade,
         Upgrade = ModuleUpgrade,
         EEPROM_Backup = ModuleClone,
