@@ -144,7 +144,7 @@ namespace CloudServer
         public TimeSpan TokenLifetime { get; set; } = TimeSpan.FromHours(2);
         /// <summary>Address of the screen controller (ScreenDevice stand-in) the cloud screens and the assist relay point at.</summary>
         public string DeviceIp { get; set; } = "127.0.0.1";
-        public int DevicePort { get; set; } = 8080;
+        public int DevicePort { get; set; } = 80;
 
         public List<CloudUser> Users { get; } = new List<CloudUser>();
         public List<Engineer> Engineers { get; } = new List<Engineer>();

@@ -299,7 +299,10 @@ namespace ScreenDevice
             };
         }
 
-        /// <summary>The components a request names (list of {Port, HubId, TileNum} / {Port, HubId} / {Port, FanId}).</summary>
+        /// <summary>Port 255 in a position means every port; HubId / TileNum / FanId 4095 every hub / module / fan of the port(s).</summary>
+        private const int KAllPorts = 255, KAllIds = 4095;
+
+        /// <summary>The components a request names (list of {Port, HubId, TileNum} / {Port, HubId} / {Port, FanId}), each once.</summary>
         private List<Part> Named(JToken list, string kind)
         {
             List<Part> all = kind == "Module" ? Modules().ToList() : Components(kind).ToList();
@@ -307,8 +310,8 @@ namespace ScreenDevice
             foreach (JToken pos in (list as JArray) ?? new JArray(list ?? new JObject()))
             {
                 int port = Int(pos, "Port"), hub = Int(pos, "HubId"), id = kind == "Module" ? Int(pos, "TileNum", Int(pos, "ModuleId")) : kind == "Fan" ? Int(pos, "FanId") : hub;
-                Part p = all.FirstOrDefault(a => a.Port == port && a.HubId == (kind == "Fan" ? a.HubId : hub) && a.Id == id);
-                if (p != null) found.Add(p);
+                found.AddRange(all.Where(a => (port == KAllPorts || a.Port == port) && (kind == "Fan" || hub == KAllIds || a.HubId == hub)
+                    && (id == KAllIds || a.Id == id) && !found.Contains(a)).ToList());
             }
             return found;
         }

@@ -19,7 +19,7 @@ namespace ScreenDevice
     /// <summary>Settings of the stand-in device; the command line sets them with --name value.</summary>
     public class DeviceOptions
     {
-        public string Url = "http://127.0.0.1:8080";
+        public string Url = "http://127.0.0.1:80";
         public string Account = "admin";
         /// <summary>The program's built-in device password (JalnoRoConst.KeyPwd), which it also uses to log in to further LDUs.</summary>
         public string Password = "<key-password>";
@@ -374,6 +374,7 @@ namespace ScreenDevice
             {
                 if (!DateTimeOffset.TryParse(given, out dt)) return new Reply(KBadRequest);
                 stored["offsetSeconds"] = (long)(dt - DateTimeOffset.Now).TotalSeconds;
+                stored["zoneMinutes"] = (int)dt.Offset.TotalMinutes;
             }
             settings["time"] = stored;
             return new Reply(KOk, DeviceTime());
@@ -383,8 +384,11 @@ namespace ScreenDevice
         {
             JObject t = (JObject)GetSetting("time", () => new JObject { ["mode"] = 0, ["ntpServer"] = "" }).DeepClone();
             long offset = (long?)t["offsetSeconds"] ?? 0;
+            int? zone = (int?)t["zoneMinutes"];
             t.Remove("offsetSeconds");
-            t["dt"] = DateTimeOffset.Now.AddSeconds(offset).ToString("yyyy-MM-ddTHH:mm:sszzz");
+            t.Remove("zoneMinutes");
+            DateTimeOffset now = DateTimeOffset.Now.AddSeconds(offset);
+            t["dt"] = (zone == null ? now : now.ToOffset(TimeSpan.FromMinutes(zone.Value))).ToString("yyyy-MM-ddTHH:mm:sszzz");
             return t;
         }
 

@@ -6,7 +6,7 @@ namespace ScreenDevice
     public static class Program
     {
         /// <summary>
-        /// dotnet run --project stubs/ScreenDevice -- --urls http://127.0.0.1:8080 [--account admin] [--password pwd]
+        /// dotnet run --project stubs/ScreenDevice -- --urls http://127.0.0.1:80 [--account admin] [--password pwd]
         /// [--keyMinutes 30] [--rebootSeconds 20] [--data folder]
         /// </summary>
         public static void Main(string[] args)

@@ -107,6 +107,32 @@ namespace jalnoRo.Tests
         }
 
         [Fact]
+        public void All_positions_name_every_hub_of_the_screen_or_of_a_port()
+        {
+            // Port 255 = every port, HubId 4095 = every hub of the port(s): "refresh all" status query, whole port ticked for upgrade
+            JalnoRoDoTaskResult check = Mh.GetHubStatus(new JalnoRoGetHubStatusParam { Hubs = new List<CzHubPos> { new CzHubPos { Port = 255, HubId = 4095 } } }).Result;
+            Assert.Equal(0, check.ErrorCode);
+            Assert.Equal(100, PollToDone(() => Mh.GetComponentStatusProgress(EMagerComponentType.Hub, new JalnoRoGetProgressParam { TaskId = check.ReturnData.TaskId }).Result));
+            string read = Mh.GetStatusEventLog(new JalnoRoGetStatusEventListParam { PageNo = 1, RowNums = 10 }).Result.LogList.First(l => l.EventName == "Hub status read").Component;
+            Assert.Equal(new[] { "Hub:1-1-1", "Hub:1-2-2", "Hub:2-1-1", "Hub:2-2-2" }, read.Split(' '));
+
+            Firmware("hub.bin", 50000);
+            Assert.True(FileZipHelper.TarFile(new List<string> { Path.Combine(work, "hub.bin") }, work, "hubs.tar"));
+            Assert.Equal(EErrorCode.Success, Mh.DoHubUpgrade(Path.Combine(work, "hubs.tar"), new List<CzHubPos> { new CzHubPos { Port = 2, HubId = 4095 } }, out long task, out _));
+            Assert.Equal(100, PollToDone(() => Mh.GetHubProgress(new JalnoRoGetProgressParam { TaskId = task })));
+            Assert.All(Mh.GetHubInfoList(null, null).Result.ReturnData.InfoList, h => Assert.Equal(h.Port == 2 ? 101 : 100, h.HubInfo.CpuVersion));
+        }
+
+        [Fact]
+        public void Time_zone_set_is_the_one_read_back()
+        {
+            // the time is sent with the zone's UTC offset and the zone is picked from the offset read back
+            string zone = DateTimeOffset.Now.Offset == TimeSpan.FromHours(9) ? "+05:30" : "+09:00";
+            Assert.Equal(EErrorCode.Success, Mh.SetSystemTime(new CzTimeConfig { Mode = 0, ISOTime = "2030-01-02T03:04:05" + zone }).Result);
+            Assert.EndsWith(zone, Mh.GetSystemTime().Result.ReturnData.ISOTime);
+        }
+
+        [Fact]
         public void Clone_copies_the_source_version_to_the_destinations()
         {
             // B5a, B5c: upgrade one module / hub / fan, then clone it onto others
