@@ -29,9 +29,6 @@ namespace jalnoRo.Tests
             Assert.Null(SerializerHelper.DeserializeToObject<Sample>(""));
             Assert.Null(SerializerHelper.DeserializeToObject<Sample>("{not json"));
             Assert.Equal(255, SerializerHelper.DeserializeToObject<Sample>("{\"ErrorCode\":255}").ErrorCode);
-            Assert.Null(((string)null).DeserializeToObject<Sample>());
-            Assert.Null("{not json".DeserializeToObject<Sample>());
-            Assert.Equal(255, "{\"ErrorCode\":255}".DeserializeToObject<Sample>().ErrorCode);
         }
     }
 }

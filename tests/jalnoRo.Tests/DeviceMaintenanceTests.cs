@@ -124,15 +124,6 @@ namespace jalnoRo.Tests
         }
 
         [Fact]
-        public void Time_zone_set_is_the_one_read_back()
-        {
-            // the time is sent with the zone's UTC offset and the zone is picked from the offset read back
-            string zone = DateTimeOffset.Now.Offset == TimeSpan.FromHours(9) ? "+05:30" : "+09:00";
-            Assert.Equal(EErrorCode.Success, Mh.SetSystemTime(new CzTimeConfig { Mode = 0, ISOTime = "2030-01-02T03:04:05" + zone }).Result);
-            Assert.EndsWith(zone, Mh.GetSystemTime().Result.ReturnData.ISOTime);
-        }
-
-        [Fact]
         public void Clone_copies_the_source_version_to_the_destinations()
         {
             // B5a, B5c: upgrade one module / hub / fan, then clone it onto others

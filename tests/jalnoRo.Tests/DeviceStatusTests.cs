@@ -163,9 +163,12 @@ namespace jalnoRo.Tests
             Assert.Equal(0, zones.ErrorCode);
             Assert.NotEmpty(zones.ReturnData.TimezoneList);
             Assert.Equal(0, Mh.GetSystemTime().Result.ErrorCode);
-            Assert.Equal(EErrorCode.Success, Mh.SetSystemTime(new CzTimeConfig { Mode = 0, ISOTime = "2030-01-02T03:04:05+00:00" }).Result);
-            DateTimeOffset readBack = DateTimeOffset.Parse(Mh.GetSystemTime().Result.ReturnData.ISOTime);
-            Assert.InRange((readBack - DateTimeOffset.Parse("2030-01-02T03:04:05+00:00")).TotalSeconds, -2, 30);
+            // the time is sent with the zone's UTC offset and the zone is picked from the offset read back (a zone not the host's)
+            string zone = DateTimeOffset.Now.Offset == TimeSpan.FromHours(9) ? "+05:30" : "+09:00";
+            Assert.Equal(EErrorCode.Success, Mh.SetSystemTime(new CzTimeConfig { Mode = 0, ISOTime = "2030-01-02T03:04:05" + zone }).Result);
+            string readBack = Mh.GetSystemTime().Result.ReturnData.ISOTime;
+            Assert.EndsWith(zone, readBack);
+            Assert.InRange((DateTimeOffset.Parse(readBack) - DateTimeOffset.Parse("2030-01-02T03:04:05" + zone)).TotalSeconds, -2, 30);
             Assert.Contains(Mh.GetControlEventLog(new JalnoRoGetControlEventListParam { PageNo = 1, RowNums = 10 }).Result.LogList,
                 l => l.EventName == "setTime" && l.Description.Contains("2030-01-02T03:04:05"));
         }
