@@ -68,18 +68,7 @@ namespace zalbeNia.ViewModel
         public override EErrorCode DoClone()
         {
             EErrorCode errorCode = EErrorCode.Success;
-            int fileType = 0;
-            foreach (var item in FileTypeList)
-            {
-                if (item.IsChosed)
-                {
-                    int optionValue = (int)item.OptionValue;
-                    if (optionValue > 0 && optionValue <= 32)
-                    {
-                        fileType = fileType | (1 << (optionValue - 1));
-                    }
-                }
-            }
+            int fileType = ChosenFileType();
             if (fileType == 0 || SrcModule == null || DstTree.SelectedNodeList.Count < 1)
             {
                 return EErrorCode.Error_FormDataInvalid;

@@ -253,10 +253,11 @@ namespace zalbeNia.ViewModel
         }
 
         #region 任务执行功能
-        public virtual EErrorCode DoClone()
+        /// <summary>
+        /// 读取设置项：所选文件类型的位组合
+        /// </summary>
+        protected int ChosenFileType()
         {
-            EErrorCode errorCode = EErrorCode.NoError;
-            // 读取设置项
             int fileType = 0;
             foreach (var item in FileTypeList)
             {
@@ -269,6 +270,14 @@ namespace zalbeNia.ViewModel
                     }
                 }
             }
+            return fileType;
+        }
+
+        public virtual EErrorCode DoClone()
+        {
+            EErrorCode errorCode = EErrorCode.NoError;
+            // 读取设置项
+            int fileType = ChosenFileType();
             // 判断输入内容是否合规
             if (fileType == 0 || SrcModule == null || DstTree.SelectedNodeList.Count < 1)
             {
