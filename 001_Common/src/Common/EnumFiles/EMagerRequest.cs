@@ -76,7 +76,7 @@ namespace jalnoRo.Common.EnumFiles
         /// <summary>
         /// 獲取系统状态
         /// </summary>
-        GetSystemStatus = 32,
+        GetSystemStatus = 302,
         /// <summary>
         /// 獲取基本信息
         /// </summary>
