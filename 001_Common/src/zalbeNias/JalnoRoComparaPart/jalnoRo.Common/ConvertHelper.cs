@@ -155,7 +155,7 @@ namespace jalnoRo.Common
             {
                 return ret;
             }
-            var dtUTC = TimeZoneInfo.ConvertTimeToUtc(dt, TimeZoneInfo.Local);
+            var dtUTC = dt.Kind == DateTimeKind.Utc ? dt : TimeZoneInfo.ConvertTimeToUtc(dt, TimeZoneInfo.Local);
             DateTime dtStart = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
             ret = (UInt64)(dtUTC - dtStart).TotalSeconds;
             return ret;
@@ -251,7 +251,7 @@ namespace jalnoRo.Common
             try
             {
                 i = Marshal.AllocHGlobal(datasize);
-                Marshal.StructureToPtr(data, i, true);
+                Marshal.StructureToPtr(data, i, false);
                 Marshal.Copy(i, arry, 0, datasize);
             }
             finally
