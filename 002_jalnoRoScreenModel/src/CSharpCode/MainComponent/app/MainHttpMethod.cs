@@ -299,7 +299,7 @@ namespace jalnoRo.ScreenModel
                 using (var tcpClient = new TcpClient { NoDelay = true, ReceiveTimeout = 2000, SendTimeout = 2000 })
                 {
                     stopwatch.Start();
-                    await tcpClient.ConnectAsync(IPAddress.Parse(uriTmp.Host), uriTmp.Port).ConfigureAwait(false);
+                    await tcpClient.ConnectAsync(uriTmp.Host, uriTmp.Port).ConfigureAwait(false);
                     stopwatch.Stop();
                     rst.ErrorCode = 0;
                     rst.ResponseMiliSecond = stopwatch.ElapsedMilliseconds;
@@ -361,6 +361,7 @@ namespace jalnoRo.ScreenModel
                 //ascii字节数组
                 var beginBoundaryByte = Encoding.UTF8.GetBytes("\r\n" + "--" + boundary + "\r\n");
                 var lastBoundarybyteArray = Encoding.UTF8.GetBytes("\r\n" + "--" + boundary + "--\r\n");
+                long sentLength = lastBoundarybyteArray.Length;
 
                 byte[] resquestBytesBuilder = Encoding.ASCII.GetBytes("--" + boundary + "\r\n");
 
@@ -383,6 +384,7 @@ namespace jalnoRo.ScreenModel
                     //图片
                     var imageFile = System.IO.File.ReadAllBytes(filePath);
                     requstStream.Write(imageFile, 0, imageFile.Length);
+                    sentLength += beginBoundaryByte.Length + productImgBytes.Length + imageFile.Length;
                 }
 
                 //写入结束分隔符
@@ -396,7 +398,7 @@ namespace jalnoRo.ScreenModel
                 }
                 stopwatch.Stop();
 
-                rst.Speed = (int)(webrequest.ContentLength / (stopwatch.ElapsedMilliseconds / 1000.0));
+                rst.Speed = (int)(sentLength / (stopwatch.ElapsedMilliseconds / 1000.0));
             }
             catch (Exception ex)
             {
