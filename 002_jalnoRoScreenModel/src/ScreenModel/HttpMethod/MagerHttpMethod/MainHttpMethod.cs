@@ -699,7 +699,7 @@ namespace jalnoRo.ScreenModel
                     {
                         conn.SetUrlFail();
                         rst.ErrorCode = (int)EErrorCode.ConfirmError;
-                        return rst;
+                        continue;
                     }
 
                     conn.SetUrlOk();
