@@ -310,7 +310,7 @@ namespace jalnoRo.ScreenModel
 
             dto.PowerL = ((tileItem.TilePower?.Voltage1 ?? 0) / 1000.0).ToString("F2");
             dto.PowerR = ((tileItem.TilePower?.Voltage2 ?? 0) / 1000.0).ToString("F2");
-            dto.Fps = (int)tileItem.TileInfo?.Frequence;
+            dto.Fps = (int)(tileItem.TileInfo?.Frequence ?? 0);
             dto.AdValue = tileItem.TileLight?.LightSensorValue.ToString();
             dto.FrameErrorNum = tileItem.TileStatus?.PhyErrorNum ?? 0;
             dto.PhyErrorNum = tileItem.TileStatus?.PhyCheckErrorNum ?? 0;
@@ -318,8 +318,8 @@ namespace jalnoRo.ScreenModel
             dto.DeadLedRed = (int)(tileItem.TileStatus?.LedRDeadNum ?? 0);
             dto.DeadLedGreen = (int)(tileItem.TileStatus?.LedGDeadNum ?? 0);
             dto.DeadLedBlue = (int)(tileItem.TileStatus?.LedBDeadNum ?? 0);
-            dto.SN = Regex.Replace(tileItem.TileInfo?.Sn, @"[^a-zA-Z0-9_-]", "");
-            dto.BIN = Regex.Replace(tileItem.TileInfo?.Bin, @"[^a-zA-Z0-9_-]", "");
+            dto.SN = Regex.Replace(tileItem.TileInfo?.Sn ?? string.Empty, @"[^a-zA-Z0-9_-]", "");
+            dto.BIN = Regex.Replace(tileItem.TileInfo?.Bin ?? string.Empty, @"[^a-zA-Z0-9_-]", "");
             dto.WaterIn = (tileItem.TileStatus?.WaterInStatus == 1) ? "YES" : "NO";
             dto.Temperature = String.Format("{0}℃", tileItem.TileTemperature?.Temperature);
             dto.Runtime = ConvertHelper.GetRunTimeUnit(tileItem.TileStatus?.RunTime ?? 0);
