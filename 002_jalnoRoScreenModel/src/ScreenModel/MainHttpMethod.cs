@@ -101,8 +101,6 @@ namespace jalnoRo.ScreenModel
                         }
                     }
                 }
-
-                rst.ErrorCode = (int)EErrorCode.Success;
             }
             catch (Exception e)
             {
