@@ -46,7 +46,7 @@ namespace jalnoRo.ScreenModel
                         con.SetUrlFail();
 
                         rst.ErrorCode = (int)EErrorCode.UrlFail;
-                        return rst;
+                        continue;
                     }
                     con.SetUrlOk();
 
