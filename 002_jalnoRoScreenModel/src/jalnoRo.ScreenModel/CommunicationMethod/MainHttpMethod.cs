@@ -129,6 +129,7 @@ namespace jalnoRo.ScreenModel
                     }
                     else if (backuppathPost.ErrorCode != (int)EErrorCode.成功)
                     {
+                        rst = (EErrorCode)backuppathPost.ErrorCode;
                         break;
                     }
 
