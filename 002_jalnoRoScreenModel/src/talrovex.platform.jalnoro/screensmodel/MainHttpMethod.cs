@@ -298,9 +298,9 @@ namespace jalnoRo.ScreenModel
                     rst.ErrorCode = ParseReposoneContent(returnData, out data);
                     var downLoadRate = (double)(stopWatch.ElapsedMilliseconds / (response.Content.Headers.ContentLength/ 32.0));
                     
-                    speed = (int)downLoadRate;
                     if (rst.ErrorCode == (int)EErrorCode.Success)
                     {
+                        speed = (int)downLoadRate;
                         loginData.Token = data.Token;
                     }
                 }
@@ -320,6 +320,7 @@ namespace jalnoRo.ScreenModel
                 loginData.LoginSpeed = chosen.Value;
                 con.SetMainConnection(chosen.Key);
                 rst.ReturnData = loginData;
+                rst.ErrorCode = (int)EErrorCode.Success;
             }
             else
             {
@@ -345,9 +346,10 @@ namespace jalnoRo.ScreenModel
                     CzHttpResponseResult result = await HttpOperation.Instance.PostAsync(exeLaterHashUrl, param, string.Empty, secs).ConfigureAwait(false);
                     if (result.Success)
                     {
-                        rst.ErrorCode = (int)EErrorCode.Success;
-                        JalnoRoStrResult actResp = SerializerHelper.DeserializeToObject<JalnoRoStrResult>(result.ReturnData);
-                        rst.ReturnData = SerializerHelper.DeserializeToObject<LoginResponseData>(actResp.ReturnData);
+                        LoginResponseData data;
+                        rst.ErrorCode = ParseReposoneContent(result.ReturnData, out data);
+                        if (rst.ErrorCode == (int)EErrorCode.Success)
+                            rst.ReturnData = data;
                         return rst;
                     }
                     rst.ErrorCode = (int)EErrorCode.NetError;
@@ -424,7 +426,7 @@ namespace jalnoRo.ScreenModel
                     {
                         currentSign.GetMainSystemInfo().SetInformation(sysInformation.ReturnData);
                     }
-                    if (sysInformation.ErrorCode == (int)EErrorCode.Success)
+                    if (networkConfig.ErrorCode == (int)EErrorCode.Success)
                     {
                         currentSign.GetMainSystemInfo().SetSystemNetwork(networkConfig.ReturnData);
                     }
