@@ -711,6 +711,9 @@ namespace zalbeNia.ViewModel.ControlVM
 
         public void InitData()
         {
+            BriOption.Clear();
+            PercentOption.Clear();
+            ADOption.Clear();
             BriOption.Add(new CmbBindingModel() { OptionValue = 0, DisplayName = ResourceHelper.GetString("Key_自动") });
             for (int i = 1; i <= 100; i++)
             {
