@@ -408,8 +408,8 @@ namespace zalbeNia.ViewModel
                 {
                     var task = MainHttpMethod.Instance.GetHubInfoList((cur) =>
                     {
-                        int val = 50 + cur * 50 / TotalHubs;
-                        if (cur == TotalHubs) val = 100;
+                        int val = 50 + cur * 50 / hubList.Count;
+                        if (cur == hubList.Count) val = 100;
                         if (cb != null) cb(val);
                     });
                     task.Wait();
@@ -435,15 +435,17 @@ namespace zalbeNia.ViewModel
                     {
                         if (HubGridList[i].IsChosed)
                         {
+                            JalnoRoHubDto chosen = HubGridList[i].GetDtoData();
+                            int pos = hubList.FindIndex(h => h.Port == chosen.Port && h.HubId == chosen.HubId);
                             if (curQuery == null)
                             {
                                 curQuery = new JalnoRoQueryPageListParam();
-                                curQuery.PageNo = 1 + i / 50;
+                                curQuery.PageNo = 1 + pos / 50;
                                 curQuery.RowNums = 50;
                             }
                             else
                             {
-                                int pageNo = 1 + i / 50;
+                                int pageNo = 1 + pos / 50;
                                 if (curQuery.PageNo != pageNo)
                                 {
                                     queryList.Add(SerializerHelper.Clone(curQuery));
