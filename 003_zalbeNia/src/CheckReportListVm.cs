@@ -345,7 +345,7 @@ namespace zalbeNia.ViewModel.MenuItem
 
                 //详细表头
                 Cell nameCell = new Cell(1, 2).SetPaddingLeft(5).Add(new Paragraph(ResourceHelper.GetString("Key_项")).SetFontSize(12));
-                Cell dataCell = new Cell(1, 2).SetPaddingLeft(5).Add(new Paragraph(ResourceHelper.GetString("Key_状态数据")).SetFontSize(12));
+                Cell dataCell = new Cell(1, 1).SetPaddingLeft(5).Add(new Paragraph(ResourceHelper.GetString("Key_状态数据")).SetFontSize(12));
                 nameCell.SetBackgroundColor((iText.Kernel.Colors.ColorConstants.CYAN));
                 dataCell.SetBackgroundColor((iText.Kernel.Colors.ColorConstants.CYAN));
 
