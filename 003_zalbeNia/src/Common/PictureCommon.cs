@@ -319,8 +319,8 @@ namespace zalbeNia.Common
                                     {
                                         continue;
                                     }
-                                    int modOffsetX = pl.PortX + cm.PosX;
-                                    int modOffsetY = pl.PortY + cm.PosY;
+                                    int modOffsetX = offsetX + cm.PosX;
+                                    int modOffsetY = offsetY + cm.PosY;
 
                                     ShapeItem modShape = new ShapeItem();
                                     modShape.ShapeType = EDrawShapeType.Rect;
