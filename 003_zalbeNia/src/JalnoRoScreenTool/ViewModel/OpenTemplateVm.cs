@@ -383,7 +383,7 @@ namespace zalbeNia.ViewModel
                 {
                     return EErrorCode.NotSelectObject;
                 }
-                photo = Convert.ToBase64String(selected.Photo);
+                photo = selected.Photo == null ? string.Empty : Convert.ToBase64String(selected.Photo);
                 name = selected.TemplateName;
                 id = selected.TemplateId;
                 error = prjBll.GetLocalTemplateJsonById(selected.TemplateId, out strJson);
@@ -399,7 +399,7 @@ namespace zalbeNia.ViewModel
                 {
                     return EErrorCode.NotSelectObject;
                 }
-                photo = Convert.ToBase64String(selected.Photo);
+                photo = selected.Photo == null ? string.Empty : Convert.ToBase64String(selected.Photo);
                 name = selected.TemplateName;
                 id = selected.TemplateId;
                 strJson = selected.TemplateJson;
