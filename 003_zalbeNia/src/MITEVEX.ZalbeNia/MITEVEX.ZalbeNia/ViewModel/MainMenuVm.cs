@@ -1329,10 +1329,6 @@ namespace zalbeNia.ViewModel
 
             foreach (var group in MagerScreenManage.Instance.RemoteScreenList)
             {
-                if (bestFitValue == 2)
-                {
-                    break;
-                }
                 foreach (var scr in group.ScreenList)
                 {
                     switch (scr.Status)
@@ -1341,6 +1337,10 @@ namespace zalbeNia.ViewModel
                         case 2: risk++; break;
                         case 3: error++; break;
                         case 4: offline++; break;
+                    }
+                    if (bestFitValue == 2)
+                    {
+                        continue;
                     }
                     if (remoteScreenId > 0)
                     {
@@ -1354,7 +1354,7 @@ namespace zalbeNia.ViewModel
                         bestPort = scr.HttpRequestPort;
                         bestScreenName = scr.ScreenName;
                         bestGroupName = group.GroupName;
-                        break;
+                        continue;
                     }
                     if (bestFitValue == 0 && !string.IsNullOrEmpty(scr.HttpRequestIp))
                     {
@@ -1372,7 +1372,7 @@ namespace zalbeNia.ViewModel
                         remoteScreenId = Convert.ToInt32(scr.ScreenId);
                         ConnectStatus = scr.Status;
                         bestFitValue = 2;
-                        break;
+                        continue;
                     }
                     else if (bestFitValue < 2)
                     {
