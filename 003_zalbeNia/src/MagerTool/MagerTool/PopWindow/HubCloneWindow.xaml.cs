@@ -27,6 +27,7 @@ namespace zalbeNia.PopWindow
         private void BtnClick_Clone(object sender, RoutedEventArgs e)
         {
             var rtnCode = EErrorCode.SUCCESS;
+            var failed = false;
             var pbBox = MsgBoxHelper.PendingBox(sender);
             Task.Run(() =>
             {
@@ -34,11 +35,16 @@ namespace zalbeNia.PopWindow
                 {
                     rtnCode = _viewModel.DoClone();
                 }
+                catch
+                {
+                    failed = true;
+                }
                 finally
                 {
                     this.Dispatcher.Invoke(() =>
                     {
                         pbBox.Close();
+                        if (failed) return;
                         if (rtnCode != EErrorCode.SUCCESS)
                         {
                             MsgBoxHelper.WarningBox(sender, rtnCode);
