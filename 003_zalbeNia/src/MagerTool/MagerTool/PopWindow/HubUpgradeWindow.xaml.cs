@@ -35,6 +35,7 @@ namespace zalbeNia.PopWindow
         private void BtnClick_Upgrade(object sender, RoutedEventArgs e)
         {
             var rtnCode = EErrorCode.SUCCESS;
+            System.Exception error = null;
             var pbBox = MsgBoxHelper.PendingBox(sender);
             Task.Run(() =>
             {
@@ -42,11 +43,20 @@ namespace zalbeNia.PopWindow
                 {
                     rtnCode = _viewModel.UpgradeFile();
                 }
+                catch (System.Exception ex)
+                {
+                    error = ex;
+                }
                 finally
                 {
                     this.Dispatcher.Invoke(() =>
                     {
                         pbBox.Close();
+                        if (error != null)
+                        {
+                            MessageBox.Show(Window.GetWindow(this), error.Message);
+                            return;
+                        }
                         if (rtnCode != EErrorCode.SUCCESS)
                         {
                             MsgBoxHelper.WarningBox(sender, rtnCode);
