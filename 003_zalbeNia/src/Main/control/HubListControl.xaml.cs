@@ -3,6 +3,7 @@ using System.Windows;
 using System.ComponentModel;
 using System;
 using System.Threading;
+using System.Threading.Tasks;
 using Panuon.WPF.UI;
 using zalbeNia.ViewModel;
 using jalnoRo.Common;
@@ -95,14 +96,14 @@ namespace zalbeNia.UserControls
         #endregion
 
         #region 按钮_检查状态
-        private void BtnClick_Check(object sender, RoutedEventArgs e)
+        private async void BtnClick_Check(object sender, RoutedEventArgs e)
         {
             _viewModel.InitGrid = true;
             if (_initQueryBgWorker.IsBusy)
             {
                 _initQueryBgWorker.CancelAsync();
                 IPendingHandler pBox = MsgBoxHelper.PendingBox(sender, EPendingCode.Wait);
-                Thread.Sleep(2000);
+                await Task.Delay(2000);
                 pBox.Close();
                 if (_initQueryBgWorker.IsBusy)
                 {
@@ -110,6 +111,7 @@ namespace zalbeNia.UserControls
                     return;
                 }
             }
+            _viewModel.InitGrid = true;
             _initQueryBgWorker.RunWorkerAsync(2); //强制检查
         }
         #endregion
@@ -162,14 +164,14 @@ namespace zalbeNia.UserControls
         #endregion
 
         #region 滚动表格右键菜单单击事件
-        private void ItemClick_HubRefresh(object sender, RoutedEventArgs e)
+        private async void ItemClick_HubRefresh(object sender, RoutedEventArgs e)
         {
             _viewModel.InitGrid = true;
             if (_initQueryBgWorker.IsBusy)
             {
                 _initQueryBgWorker.CancelAsync();
                 IPendingHandler pBox = MsgBoxHelper.PendingBox(sender, EPendingCode.Wait);
-                Thread.Sleep(2000);
+                await Task.Delay(2000);
                 pBox.Close();
                 if (_initQueryBgWorker.IsBusy)
                 {
@@ -177,6 +179,7 @@ namespace zalbeNia.UserControls
                     return;
                 }
             }
+            _viewModel.InitGrid = true;
             _initQueryBgWorker.RunWorkerAsync(3); //刷新单个组件
         }
         #endregion
