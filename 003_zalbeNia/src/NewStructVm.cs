@@ -198,7 +198,7 @@ namespace zalbeNia.ViewModel
 
                 GetLduSettings(MetaData.DviSetting);
 
-                if (ScreenList.Count > 0)
+                if (ScreenList.Count > 0 || !loadData)
                 {
                     if (!loadData)
                     {
@@ -352,9 +352,10 @@ namespace zalbeNia.ViewModel
 
                 return (EErrorCode)hwttsk.ErrorCode;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                LogHelper.Error("SetLduSettings", ex);
+                rst = EErrorCode.HTTP_TORN_DOWN;
             }
             return rst;
         }
