@@ -286,6 +286,7 @@ namespace zalbeNia.ViewModel
                             EventTypeInp = EventOptions[i];
                         }
                     }
+                    EventOptions = new List<CmbBindingDto>(EventOptions);
                 }
             }
             catch (Exception ex)
