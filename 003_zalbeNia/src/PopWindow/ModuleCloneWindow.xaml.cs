@@ -26,13 +26,18 @@ namespace zalbeNia.PopWindow {
 
 		private void BtnClick_Clone(object sender, RoutedEventArgs e) {
 			EErrorCode rtnCode = EErrorCode.None;
+			bool cloned = false;
 			var hanlder = MsgBoxHelper.PendingBox(sender);
 			Task.Run(() => {
 				try {
 					rtnCode = this._viewModel.DoClone();
+					cloned = true;
 				} finally {
 					this.Dispatcher.Invoke(() => {
 						hanlder.Close();
+						if (!cloned) {
+							return;
+						}
 						if (rtnCode != EErrorCode.None) {
 							MsgBoxHelper.WarningBox(sender, rtnCode);
 							return;
