@@ -37,14 +37,19 @@ namespace zalbeNia.PopWindow {
 
 		private void BtnClick_Upgrade(object sender, RoutedEventArgs e) {
 			EErrorCode rtnCode = EErrorCode.None;
+			bool completed = false;
 
 			IPendingHandler pbBox = MsgBoxHelper.PendingBox(sender);
 			Task.Run(() => {
 				try {
 					rtnCode = this._viewModel.UpgradeFile();
+					completed = true;
 				} finally {
 					this.Dispatcher.Invoke(() => {
 						pbBox.Close();
+						if (!completed) {
+							return;
+						}
 						if (rtnCode != EErrorCode.None) {
 							MsgBoxHelper.WarningBox(sender, rtnCode);
 							return;
