@@ -38,7 +38,7 @@ namespace zalbeNia.UserControls.Components
 		private void singleTree_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
 		{
 			CheckBoxTreeVm checkBoxTreeVm = (sender as TreeView).SelectedItem as CheckBoxTreeVm;
-			if (checkBoxTreeVm.Children.Count != 0)
+			if (checkBoxTreeVm == null || checkBoxTreeVm.Children.Count != 0)
 			{
 				return;
 			}
