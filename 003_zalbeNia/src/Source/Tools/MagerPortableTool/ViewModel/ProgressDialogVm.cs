@@ -243,7 +243,6 @@ namespace zalbeNia.ViewModel
                             rtn = (EErrorCode) res.ErrorCode;
                             if (rtn == EErrorCode.Success)
                             {
-                                err0 = 0;
                                 finishRate += res.ReturnData.Progress;
                                 if (con0.RequestMode == 3)
                                 {
@@ -280,10 +279,12 @@ namespace zalbeNia.ViewModel
                             }
                             else
                             {
+                                await Task.Delay(1000);
                                 continue;
                             }
                         }
 
+                        err0 = 0;
                         var progress = finishRate / total0;
                         if (progress < 5)
                         {
@@ -324,7 +325,6 @@ namespace zalbeNia.ViewModel
                             rtn = (EErrorCode) res.ErrorCode;
                             if (rtn == EErrorCode.Success)
                             {
-                                error1 = 0;
                                 finishRate += res.ReturnData.Progress;
                                 if (con2.RequestMode == 3)
                                 {
@@ -361,10 +361,12 @@ namespace zalbeNia.ViewModel
                             }
                             else
                             {
+                                await Task.Delay(1000);
                                 continue;
                             }
                         }
 
+                        error1 = 0;
                         var progress1 = finishRate / total2;
                         if (progress1 < 5)
                         {
@@ -407,7 +409,6 @@ namespace zalbeNia.ViewModel
                             rtn = (EErrorCode) res.ErrorCode;
                             if (rtn == EErrorCode.Success)
                             {
-                                errNum0 = 0;
                                 finishRate += res.ReturnData.Progress;
                                 if (con3.RequestMode == 3)
                                 {
@@ -444,10 +445,12 @@ namespace zalbeNia.ViewModel
                             }
                             else
                             {
+                                await Task.Delay(1000);
                                 continue;
                             }
                         }
 
+                        errNum0 = 0;
                         var progress2 = finishRate / total3;
                         if (progress2 < 5)
                         {
@@ -1084,6 +1087,7 @@ namespace zalbeNia.ViewModel
                             MainHttpMethod.Instance.RemoteRequestQue.Enqueue(paramPush);
                         }
 
+                        rtnCode = errCode;
                         break;
                     }
 
@@ -1134,7 +1138,6 @@ namespace zalbeNia.ViewModel
                     rtnCode = (EErrorCode) res.ErrorCode;
                     if (rtnCode == EErrorCode.Success)
                     {
-                        error = 0;
                         finishRate += res.ReturnData.Progress;
                         if (con.RequestMode == 3)
                         {
@@ -1156,6 +1159,7 @@ namespace zalbeNia.ViewModel
                     error++;
                     if (error < MaxErrorTime)
                     {
+                        await Task.Delay(1000);
                         continue;
                     }
 
@@ -1173,6 +1177,7 @@ namespace zalbeNia.ViewModel
                     break;
                 }
 
+                error = 0;
                 var progress = finishRate / total;
                 if (progress < 5)
                 {
@@ -1293,7 +1298,6 @@ namespace zalbeNia.ViewModel
                     rtnCode = (EErrorCode) res.ErrorCode;
                     if (rtnCode == EErrorCode.Success)
                     {
-                        error = 0;
                         finishRate += res.ReturnData.Progress;
                         if (con.RequestMode == 3)
                         {
@@ -1315,6 +1319,7 @@ namespace zalbeNia.ViewModel
                     error++;
                     if (error < MaxErrorTime)
                     {
+                        await Task.Delay(1000);
                         continue;
                     }
 
@@ -1332,6 +1337,7 @@ namespace zalbeNia.ViewModel
                     break;
                 }
 
+                error = 0;
                 var progress = finishRate / total;
                 if (progress < 5)
                 {
