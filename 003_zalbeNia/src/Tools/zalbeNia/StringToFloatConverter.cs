@@ -11,9 +11,9 @@ namespace zalbeNia
             if (value != null)
             {
                 if (parameter != null && (string)parameter == "double")
-                    return double.Parse((string)value);
+                    return double.TryParse((string)value, out double d) ? d : 0.0;
                 else
-                    return float.Parse((string)value);
+                    return float.TryParse((string)value, out float f) ? f : 0.0F;
             }
             else
             {
