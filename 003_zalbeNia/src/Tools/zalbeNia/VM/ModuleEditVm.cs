@@ -25,6 +25,7 @@ namespace zalbeNia
             }
             catch (Exception)
             {
+                return;
                 
             }
             Items.Clear();
