@@ -277,11 +277,12 @@ namespace zalbeNia.ViewModel
                     //(2)需要拿取屏体内所有模块的状态信息
                     //(3)屏蔽状态的批量刷新最终也需要刷新整屏的moduleList信息
                     //更新列表内容
+                    int allModules = moduleList.Count;
                     var QuoteTask = jalnoRo.ScreenModel.MainHttpMethod.Instance.GetModuleInfoList(new jalnoRo.ScreenModel.MainHttpMethod.QueryComponentStatus((cur) =>
                     {
                         //界面呈现进度的方案是，状态信息拿到最新的进度，再获取每个模块，计算进度和模块的数量
-                        int curProgress = 50 + cur * 50 / this.TotalModules;
-                        if (cur == this.TotalModules)
+                        int curProgress = 50 + cur * 50 / allModules;
+                        if (cur == allModules)
                             curProgress = 100;
                         cb?.Invoke(curProgress);
                     }));
@@ -307,15 +308,17 @@ namespace zalbeNia.ViewModel
                     {
                         if (ModuleList[i].IsChosed)
                         {
+                            JalnoRoModuleDto chosen = ModuleList[i].GetDtoData();
+                            int pos = moduleList.FindIndex(m => m.Port == chosen.Port && m.HubId == chosen.HubId && m.TileNum == chosen.TileNum);
                             if (tmp == null)
                             {
                                 tmp = new JalnoRoQueryPageListParam();
-                                tmp.PageNo = 1 + i / 50;
+                                tmp.PageNo = 1 + pos / 50;
                                 tmp.RowNums = 50;
                             }
                             else
                             {
-                                int page = 1 + i / 50;
+                                int page = 1 + pos / 50;
                                 if (tmp.PageNo != page)
                                 {
                                     pagelist.Add(SerializerHelper.Clone<JalnoRoQueryPageListParam>(tmp));
