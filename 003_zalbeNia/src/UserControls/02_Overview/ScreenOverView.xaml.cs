@@ -446,17 +446,16 @@ namespace zalbeNia.UserControls.Overview
                     try
                     {
                         var frameRate = (int)videoCapture.Fps;
-                        var sourceBitmap = new Mat();
+                        using var sourceBitmap = new Mat();
                         var play = videoCapture.Read(sourceBitmap);
                         if (!play || sourceBitmap == null || sourceBitmap.Empty())
                         {
                             continue;
                         }
-                        idx = idx % frameRate + 1;
+                        idx = idx % Math.Max(frameRate, 1) + 1;
                         if (idx % 3 > 0)
                         {
                             SetVideoCapture(sourceBitmap); //显示视频流                        
-                            sourceBitmap.Dispose();
                         }
                     }
                     catch (Exception ex)
@@ -499,6 +498,7 @@ namespace zalbeNia.UserControls.Overview
                     streamImg.Visibility = Visibility.Visible;
                 }
                 var bitmapImage = BitmapSourceConvert.MatToBitmapImage(bitImage);
+                bitImage.Dispose();
                 if (bitmapImage != null)
                 {
                     streamImg.Stretch = Stretch.Uniform;
@@ -517,13 +517,13 @@ namespace zalbeNia.UserControls.Overview
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void BtnClick_Refresh(object sender, RoutedEventArgs e)
+        private async void BtnClick_Refresh(object sender, RoutedEventArgs e)
         {
             if (this._statusBgWorker.IsBusy)
             {
                 this._statusBgWorker.CancelAsync();
                 IPendingHandler handler = MsgBoxHelper.PendingBox(sender, EPendingCode.Canceling);
-                Thread.Sleep(2000);
+                await Task.Delay(2000);
                 handler.Close();
                 if (this._statusBgWorker.IsBusy)
                 {
