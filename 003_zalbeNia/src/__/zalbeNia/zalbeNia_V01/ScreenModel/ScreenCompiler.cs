@@ -272,7 +272,7 @@ namespace zalbeNia
                     for (int col = 0; col < m_screen.ModuleCols; col++)
                     {
                         Module modul = GetModule(tile, col, row);
-                        if (modul == null || modul.IsCut)
+                        if (modul != null && modul.IsCut)
                         {
                             modules.Add(modul);
                         }
@@ -381,8 +381,8 @@ namespace zalbeNia
                         {
                             CmpType = EnumConvertHelper.GetDescription(EMagerComponentType.HT_MagerPro),
                             CmpAddr = i + 1,
-                            PosX = (tileInfo.Left - portLine.PortX) / m_screen.Scale,
-                            PosY = (tileInfo.Top - portLine.PortY) / m_screen.Scale,
+                            PosX = (tileInfo.Left - portInfo.Left) / m_screen.Scale,
+                            PosY = (tileInfo.Top - portInfo.Top) / m_screen.Scale,
                             HubWidth = tileInfo.Width / m_screen.Scale,
                             HubHeight = tileInfo.Height / m_screen.Scale,
                             Coodinate = cmpIdx.ToString().PadLeft(2, '0') ?? "",
@@ -429,7 +429,7 @@ namespace zalbeNia
                                     cmp.ModuleId = modXCount;
                                 else
                                 {
-                                    cmp.ModuleId = modul.Address;
+                                    cmp.ModuleId = modul?.Address ?? 0;
                                 }
                                 cmp.Coodinate = cmpIdx.ToString().PadLeft(2, '0') + "-" + moduleId.ToString().PadLeft(2, '0');
                                 if (modul != null && !modul.IsCut)
