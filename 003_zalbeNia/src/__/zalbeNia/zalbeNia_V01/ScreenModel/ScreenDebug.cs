@@ -45,7 +45,8 @@ namespace zalbeNia
             string json = Newtonsoft.Json.JsonConvert.SerializeObject(metaData, Formatting.Indented);
             this.CanvasVm = new CanvasVm();
             ScreenEditorVm.ScreenMetaData refMetaData = Newtonsoft.Json.JsonConvert.DeserializeObject<ScreenEditorVm.ScreenMetaData>(json);
-            m_screen = metaData.NewScreenModel;
+            m_screen = refMetaData.NewScreenModel;
+            tiles = refMetaData.Tiles;
             CreateScreenEditorLib().LoadData(tiles, m_groupedTiles);
         }
 
