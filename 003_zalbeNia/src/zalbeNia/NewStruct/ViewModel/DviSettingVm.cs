@@ -112,7 +112,9 @@ namespace zalbeNia.NewStruct.ViewModel
             set
             {
                 _dviWidth = value;
+                CaculateCavasSize();
                 OnPropertyChanged(nameof(DviWidth));
+                OnPropertyChanged(nameof(ScreenHeight));
                 OnPropertyChanged(nameof(RegionWidth));
                 OnPropertyChanged(nameof(ScreenWidth));
             }
@@ -353,7 +355,7 @@ namespace zalbeNia.NewStruct.ViewModel
                 {
                     ldu.DviId = 0;
                 }
-                if (i > 1)
+                if (i > 0)
                 {
                     DviList.Remove(dvi);
                 }
@@ -416,13 +418,19 @@ namespace zalbeNia.NewStruct.ViewModel
         private void OnRedoCommand()
         {
             var op = todoList.Pop();
-            redoCommand.RaiseCanExecuteChanged();
+            var pendingRedo = todoList.ToArray();
             AddRevokeOper(op.Operate);
+            for (int k = pendingRedo.Length - 1; k >= 0; k--)
+            {
+                todoList.Push(pendingRedo[k]);
+            }
+            redoCommand.RaiseCanExecuteChanged();
             ColNums = op.ColumnNo;
             RowNums = op.RowNo;
             if (op.Operate == EDviOperType.Single)
             {
-                IsSingle = true;
+                _isSingle = true;
+                OnPropertyChanged(nameof(IsSingle));
             }
 
             DviList.Clear();
@@ -544,6 +552,10 @@ namespace zalbeNia.NewStruct.ViewModel
 
                 AddRevokeOper(EDviOperType.RemoveLdu);
                 LduList.Remove(removeLdu);
+                foreach (var dvi in DviList)
+                {
+                    dvi.LduList.Remove(removeLdu);
+                }
             }
         }
 
@@ -568,16 +580,21 @@ namespace zalbeNia.NewStruct.ViewModel
                 for (int j = 0; j < oldCol; j++)
                 {
                     var idx = i * oldCol + j;
-                    if(idx < dviCount)
+                    DviItemDto dvi = DviList.FirstOrDefault(d => d.RowNo == i + 1 && d.ColNo == j + 1);
+                    if(dvi != null)
                     {
-                        DviItemDto dvi = DviList[idx];
+                        dvi.Id = idx + 1;
+                        foreach (var ldu in dvi.LduList)
+                        {
+                            ldu.DviId = dvi.Id;
+                        }
                         dvi.Name = $"{ResourceHelper.GetString("Key_DVI")}({i + 1},{j + 1})";
                         dvi.ColNo = j + 1;
                         dvi.RowNo = i + 1;
                     }
                     else
                     {
-                        DviItemDto dvi = new DviItemDto();
+                        dvi = new DviItemDto();
                         dvi.Id = idx + 1;
                         dvi.Name = $"{ResourceHelper.GetString("Key_DVI")}({i + 1},{j + 1})";
                         dvi.ColNo = j + 1;
@@ -608,9 +625,13 @@ namespace zalbeNia.NewStruct.ViewModel
             }
 
             int dviCount = DviList.Count;
-            for (int i = dviCount - 1; i >= oldRow * oldCol; i--)
+            for (int i = dviCount - 1; i >= 0; i--)
             {
                 DviItemDto dvi = DviList[i];
+                if (dvi.RowNo <= oldRow && dvi.ColNo <= oldCol)
+                {
+                    continue;
+                }
                 foreach (var ldu in dvi.LduList)
                 {
                     ldu.DviId = 0;
@@ -623,9 +644,14 @@ namespace zalbeNia.NewStruct.ViewModel
                 for (int j = 0; j < oldCol; j++)
                 {
                     var idx = i * oldCol + j;
-                    if (idx < DviList.Count)
+                    DviItemDto dvi = DviList.FirstOrDefault(d => d.RowNo == i + 1 && d.ColNo == j + 1);
+                    if (dvi != null)
                     {
-                        DviItemDto dvi = DviList[idx];
+                        dvi.Id = idx + 1;
+                        foreach (var ldu in dvi.LduList)
+                        {
+                            ldu.DviId = dvi.Id;
+                        }
                         dvi.Name = $"{ResourceHelper.GetString("Key_DVI")}({i + 1},{j + 1})";
                         dvi.ColNo = j + 1;
                         dvi.RowNo = i + 1;
@@ -735,6 +761,8 @@ namespace zalbeNia.NewStruct.ViewModel
                 }
             }
 
+            todoList.Clear();
+            redoCommand?.RaiseCanExecuteChanged();
             revokeCommand.RaiseCanExecuteChanged();
         }
 
@@ -772,7 +800,7 @@ namespace zalbeNia.NewStruct.ViewModel
             RowNums = 1;
             ColNums = 1;
             // 从最大索引开始向下遍历，避免删除时索引错乱
-            for (int i = DviList.Count - 1; i > 1; i--)
+            for (int i = DviList.Count - 1; i > 0; i--)
             {
                 DviItemDto dvi = DviList[i];
                 foreach (LduItemDto ldu in dvi.LduList)
