@@ -33,6 +33,7 @@ namespace zalbeNia.PopWindow
 		private void BtnClick_Reset(object sender, RoutedEventArgs e)
 		{
 			EErrorCode rst = EErrorCode.NULL;
+			System.Exception error = null;
 
 			var pbBox = MsgBoxHelper.PendingBox(sender, EPendingCode.ModuleCorrecting);
 
@@ -43,6 +44,10 @@ namespace zalbeNia.PopWindow
 					// 校正
 					rst = _viewModel.ModuleCalibrate();
 				}
+				catch (System.Exception ex)
+				{
+					error = ex;
+				}
 				finally
 				{
 					this.Dispatcher.Invoke(() =>
@@ -50,7 +55,11 @@ namespace zalbeNia.PopWindow
 						// 关闭等待
 						pbBox.Close();
 
-						if (rst != EErrorCode.NULL)
+						if (error != null)
+						{
+							MessageBox.Show(this, error.Message);
+						}
+						else if (rst != EErrorCode.NULL)
 						{
 							MsgBoxHelper.WarningBox(sender, rst);
 						}
