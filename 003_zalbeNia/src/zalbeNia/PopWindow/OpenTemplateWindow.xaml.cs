@@ -31,6 +31,8 @@ namespace zalbeNia.PopWindow
 
 		IPendingHandler pdBox;
 
+		bool _requery;
+
 		public OpenTemplateWindow()
 		{
 			InitializeComponent();
@@ -59,6 +61,13 @@ namespace zalbeNia.PopWindow
 
 		private void backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
+			if (_requery)
+			{
+				_requery = false;
+				_statusBgWorker.RunWorkerAsync();
+				return;
+			}
+
 			if (pdBox != null)
 			{
 				pdBox.Close();
@@ -229,7 +238,10 @@ namespace zalbeNia.PopWindow
 		private void TbChange_SearchText(object sender, TextChangedEventArgs e)
 		{
 			// 等待
-			pdBox = MsgBoxHelper.PendingBox(sender, EPendingCode.Querying);
+			if (pdBox == null)
+			{
+				pdBox = MsgBoxHelper.PendingBox(sender, EPendingCode.Querying);
+			}
 
 			if (_viewModel.TabIndex == (int)ESelectType.Local)
 			{
@@ -244,6 +256,10 @@ namespace zalbeNia.PopWindow
 			if (!_statusBgWorker.IsBusy)
 			{
 				_statusBgWorker.RunWorkerAsync();
+			}
+			else
+			{
+				_requery = true;
 			}
 		}
 
