@@ -18,7 +18,7 @@ namespace zalbeNia.UserControls.Adorners
         public ScreenLabelAdorner(UIElement adornedElement) : base(adornedElement)
         {
             Container = new ContentPresenter();
-            _visualCollection = new VisualCollection(AdornedElement);
+            _visualCollection = new VisualCollection(this);
             _visualCollection.Add(Container);
         }
 
