@@ -62,6 +62,15 @@ namespace zalbeNia.UserControls.Components
             _closeTimer.Start();
         }
 
+        protected override void OnOpened(EventArgs e)
+        {
+            base.OnOpened(e);
+            if (AutoClose)
+            {
+                StartClose();
+            }
+        }
+
         private void CloseTimer_Tick(object sender, EventArgs e)
         {
             if (!AutoClose)
