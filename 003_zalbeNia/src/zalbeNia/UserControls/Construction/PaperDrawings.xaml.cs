@@ -68,10 +68,16 @@ namespace zalbeNia.UserControls.Construction
 
                 var ph = MsgBoxHelper.PendingBox(sender);
 
-                MoonPdfPanel.OpenFile(pdfFilePath);
-                MoonPdfPanel.ZoomToHeight();
-                MoonPdfPanel.ZoomToWidth();
-                ph.Close();
+                try
+                {
+                    MoonPdfPanel.OpenFile(pdfFilePath);
+                    MoonPdfPanel.ZoomToHeight();
+                    MoonPdfPanel.ZoomToWidth();
+                }
+                finally
+                {
+                    ph.Close();
+                }
 
                 var currNo = MoonPdfPanel.GetCurrentPageNumber();
                 var totalNo = MoonPdfPanel.TotalPages;
@@ -118,8 +124,10 @@ namespace zalbeNia.UserControls.Construction
                     string srcFile = System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "MagerFiles", pdfFile.FilePath), pdfFile.PdfFile);
                     System.IO.File.Copy(srcFile, tarFilePath, true);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    LogHelper.Error(ex);
+                    return;
                 }
 
                 MsgBoxHelper.InfoBox(sender, EMessageCode.OperationSuccess);
