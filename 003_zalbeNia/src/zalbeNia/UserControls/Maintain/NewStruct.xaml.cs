@@ -108,7 +108,7 @@ namespace zalbeNia.UserControls.Maintain
                 }
                 else if (scalePercent < canvasMinScale)
                 {
-                    scale = canvasMinScale;
+                    scale = canvasMinScale / 100;
                     scalePercent = canvasMinScale;
                 }
                 transforms.Children.Add(new ScaleTransform(scale, scale, 0, 0));
