@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -97,14 +98,14 @@ namespace zalbeNia.UserControls
         /// <summary>
         /// 查询
         /// </summary>
-        private void BtnClick_Check(object sender, RoutedEventArgs e)
+        private async void BtnClick_Check(object sender, RoutedEventArgs e)
         {
             _viewModel.InitGrid = true;
             if (_initQueryBgWorker.IsBusy)
             {
                 _initQueryBgWorker.CancelAsync();
                 var pendingHandler = MsgBoxHelper.PendingBox(sender);
-                Thread.Sleep(2 * 1000);
+                await Task.Delay(2 * 1000);
                 pendingHandler.Close();
                 if (_initQueryBgWorker.IsBusy)
                 {
@@ -112,6 +113,7 @@ namespace zalbeNia.UserControls
                     return;
                 }
             }
+            _viewModel.InitGrid = true;
             _initQueryBgWorker.RunWorkerAsync(2);
         }
 
@@ -165,14 +167,14 @@ namespace zalbeNia.UserControls
         /// <summary>
         /// 模块刷新
         /// </summary>
-        private void ItemClick_ModuleRefresh(object sender, RoutedEventArgs e)
+        private async void ItemClick_ModuleRefresh(object sender, RoutedEventArgs e)
         {
             _viewModel.InitGrid = true;
             if (_initQueryBgWorker.IsBusy)
             {
                 _initQueryBgWorker.CancelAsync();
                 var pendingHandler = MsgBoxHelper.PendingBox(sender);
-                Thread.Sleep(2 * 1000);
+                await Task.Delay(2 * 1000);
                 pendingHandler.Close();
                 if (_initQueryBgWorker.IsBusy)
                 {
@@ -180,6 +182,7 @@ namespace zalbeNia.UserControls
                     return;
                 }
             }
+            _viewModel.InitGrid = true;
             _initQueryBgWorker.RunWorkerAsync(3);
         }
 
