@@ -1557,7 +1557,7 @@ namespace zalbeNia.View
                         } while (_settingBgWorker.IsBusy);
                     }
 
-                    _settingBgWorker.RunWorkerAsync();
+                    Dispatcher.Invoke(new Action(() => _settingBgWorker.RunWorkerAsync()));
                 }
                 catch (Exception ex)
                 {
