@@ -124,11 +124,11 @@ namespace zalbeNia.ViewModel.ControlVM
                         ScreenHubModuleControl hubElement = new ScreenHubModuleControl();
                         ScreenHubVm hub = new ScreenHubVm();
 
-                        CzModuleTypeInfo tmpType = tileTypeList.FirstOrDefault(t => t.ModuleTypeId == portHub.ModuleTypeId);
+                        CzModuleTypeInfo tmpType = tileTypeList?.FirstOrDefault(t => t.ModuleTypeId == portHub.ModuleTypeId);
                         hub.PosX = outStartX + (int)(portHub.PosX * ratio);
                         hub.PosY = outStartY + (int)(portHub.PosY * ratio);
-                        hub.ColCount = tmpType.ColumnNum;
-                        hub.RowCount = tmpType.RowNum;
+                        hub.ColCount = tmpType != null ? tmpType.ColumnNum : hub.ColCount;
+                        hub.RowCount = tmpType != null ? tmpType.RowNum : hub.RowCount;
                         hub.PortNo = portHub.Port;
                         hub.HubId = portHub.HubId;
                         hub.Width = (int)(portHub.Width * ratio);
@@ -329,23 +329,23 @@ namespace zalbeNia.ViewModel.ControlVM
                     var portNo=portItem.PortNo;
                     if (portItem.IsBackup) continue;
                     string portFlag = $"L{portItem.LduId}P{portItem.PortNo}";
-                    List<JalnoRoComponentRect> hubList = sortHubs.Where(t => t.CmpKey.StartsWith(portFlag)).OrderBy(t => t.SortNo).ToList();
+                    List<JalnoRoComponentRect> hubList = sortHubs.Where(t => HasKeyPrefix(t.CmpKey, portFlag)).OrderBy(t => t.SortNo).ToList();
                     portLinkLines = new List<PortLinkLineVM>();
                     int hubNo = 0;
                     foreach (var portHub in hubList)
                     {
-                        List<JalnoRoComponentRect> cardList = mainScreen.ModuleInfoList.Where(t => t.CmpKey.StartsWith(portHub.CmpKey)).OrderBy(t => t.SortNo).ToList();
+                        List<JalnoRoComponentRect> cardList = mainScreen.ModuleInfoList.Where(t => HasKeyPrefix(t.CmpKey, portHub.CmpKey)).OrderBy(t => t.SortNo).ToList();
 
                         if (cardList == null || cardList.Count < 1) continue;
 
                         ScreenHubVm hub = new ScreenHubVm();
                         ScreenHubModuleControl hubElement = new ScreenHubModuleControl();
 
-                        CzModuleTypeInfo tmpType = tileTypeList.FirstOrDefault(t => t.ModuleTypeId == portHub.ModuleTypeId);
+                        CzModuleTypeInfo tmpType = tileTypeList?.FirstOrDefault(t => t.ModuleTypeId == portHub.ModuleTypeId);
                         hub.PosX = outStartX + (int)(portHub.PosX * ratio);
                         hub.PosY = outStartY + (int)(portHub.PosY * ratio);
-                        hub.ColCount = tmpType.ColumnNum;
-                        hub.RowCount = tmpType.RowNum;
+                        hub.ColCount = tmpType != null ? tmpType.ColumnNum : hub.ColCount;
+                        hub.RowCount = tmpType != null ? tmpType.RowNum : hub.RowCount;
                         hub.PortNo = portItem.PortNo;
                         hub.HubId = portHub.Id;
                         hub.Width = (int)(portHub.Width * ratio);
@@ -804,6 +804,11 @@ namespace zalbeNia.ViewModel.ControlVM
             return line;
         }
 
+        private static bool HasKeyPrefix(string key, string prefix)
+        {
+            return key.StartsWith(prefix) && (key.Length == prefix.Length || !char.IsDigit(key[prefix.Length]));
+        }
+
         private void DrawTileLinkData(ScreenHubVm hubVm, PortBoxVm portBoxRect)
         {
             var moduleVmList = hubVm.ModuleList.GroupBy(module => module.PortHubNo)
@@ -915,6 +920,7 @@ namespace zalbeNia.ViewModel.ControlVM
                 if (portItem.IsBackup) continue;
                 int portNo = portItem.PortNo;
                 List<JalnoRoHubDto> oneBlockList = sortHubs.Where(t => t.Port == portNo && t.LduId == portItem.LduId).OrderBy(t => t.PosY).ThenBy(t => t.PosX).ToList();
+                if (oneBlockList.Count < 1) continue;
                 var maxOneBlockPosY = oneBlockList.Max(t => t.PosY);
                 int rowNo = 0, colNo = 0;
                 bool isFirstRow = false;
@@ -988,7 +994,8 @@ namespace zalbeNia.ViewModel.ControlVM
                 if (portItem.IsBackup) continue;
                 int portNo = portItem.PortNo;
                 string flag = $"L{portItem.LduId}P{portNo}";
-                List<JalnoRoComponentRect> oneBlockList = sortHubs.Where(t => t.CmpKey.StartsWith(flag)).OrderBy(t => t.PosY).ThenBy(t => t.PosX).ToList();
+                List<JalnoRoComponentRect> oneBlockList = sortHubs.Where(t => HasKeyPrefix(t.CmpKey, flag)).OrderBy(t => t.PosY).ThenBy(t => t.PosX).ToList();
+                if (oneBlockList.Count < 1) continue;
                 var maxOneBlockPosY = oneBlockList.Max(t => t.PosY);
                 bool isFirstRow = false;
 
@@ -1351,7 +1358,8 @@ namespace zalbeNia.ViewModel.ControlVM
                 }
                 else
                 {
-                    var box = boxVmList.Where(t => t.PortNo == portItem.PortNo).OrderBy(t => t.HubAddr).First();
+                    var box = boxVmList.Where(t => t.PortNo == portItem.PortNo && t.LduId == portItem.LduId).OrderBy(t => t.HubAddr).FirstOrDefault();
+                    if (box == null) continue;
                     ioData.Add(new IoPortInfo { LduId = portItem.LduId, PortNo = portItem.PortNo, LinkDir = box.EdgeDirection, SortNo = box.EdgeDirection == EDirection.Up || box.EdgeDirection == EDirection.Down ? box.PosX : box.PosY });
                 }
             }
