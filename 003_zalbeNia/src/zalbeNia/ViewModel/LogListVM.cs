@@ -486,6 +486,8 @@ namespace zalbeNia.ViewModel
                                 LevelTypeInp = LevelOptions[i];
                             }
                         }
+                        LevelOptions = new List<CmbBindingDto>(LevelOptions);
+                        OnPropertyChanged("LevelTypeInp");
                     }
                     if (_logResult.Events.Count > 0)
                     {
@@ -501,6 +503,8 @@ namespace zalbeNia.ViewModel
                                 EventTypeInp = EventOptions[i];
                             }
                         }
+                        EventOptions = new List<CmbBindingDto>(EventOptions);
+                        OnPropertyChanged("EventTypeInp");
                     }
                     if (_logResult.Status.Count > 0)
                     {
@@ -516,6 +520,8 @@ namespace zalbeNia.ViewModel
                                 StatusTypeInp = StatusOptions[i];
                             }
                         }
+                        StatusOptions = new List<CmbBindingDto>(StatusOptions);
+                        OnPropertyChanged("StatusTypeInp");
                     }
                     if (_logResult.Components.Count > 0)
                     {
@@ -531,6 +537,8 @@ namespace zalbeNia.ViewModel
                                 EquipTypeInp = EquipOptions[i];
                             }
                         }
+                        EquipOptions = new List<CmbBindingDto>(EquipOptions);
+                        OnPropertyChanged("EquipTypeInp");
                     }
                 }
             }
