@@ -957,7 +957,7 @@ namespace zalbeNia
                 for (int j = 0; j < cols; j++)
                 {
                     string head = $"{j + 1}x{i + 1}";
-                    var typeItem = Items.FirstOrDefault(x => x.Cols == j + 1 && x.Rows == i + 1 && x.Type == type && x.Name == name);
+                    var typeItem = m_allItems.FirstOrDefault(x => x.Cols == j + 1 && x.Rows == i + 1 && x.Type == type && x.Name == name);
                     if (typeItem != null)
                     {
                         MenuItem menuItem = new MenuItem();
