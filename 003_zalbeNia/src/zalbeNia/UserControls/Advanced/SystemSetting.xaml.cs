@@ -68,14 +68,22 @@ namespace zalbeNia.UserControls.Advanced {
             _viewModel.WifiStaPwd = tbStaPwd.Password;
 
             IPendingHandler pbBox = zalbeNia.Common.MsgBoxHelper.PendingBox(sender, jalnoRo.Common.EnumFiles.EPendingCode.EBePatient);
+            Exception error = null;
             Task.Run(() => {
                 try {
                     rst = _viewModel.SetSystemSetting();
+                }
+                catch (Exception ex) {
+                    error = ex;
                 }
                 finally {
                     this.Dispatcher.Invoke(() => {
                         pbBox.Close();
                         pbBox = null;
+                        if (error != null) {
+                            zalbeNia.Common.MsgBoxHelper.WarningBox(sender, error.Message);
+                            return;
+                        }
                         if (rst != jalnoRo.Common.EnumFiles.EErrorCode.C00000000) {
                             System.Text.StringBuilder sbMsg = new System.Text.StringBuilder();
                             switch (_viewModel.SettingType) {
@@ -239,8 +247,13 @@ namespace zalbeNia.UserControls.Advanced {
                     this.frmStaPwd.Message = string.Empty;
                     this.frmStaPwd.ValidateResult = Panuon.WPF.UI.ValidateResult.Default;
                 }
-                tbApSid.GetBindingExpression(System.Windows.Controls.TextBox.TextProperty).UpdateSource();
-                flag |= tbApSid.GetValue(System.Windows.Controls.Validation.HasErrorProperty).Equals(System.Windows.Controls.Validation.HasErrorProperty.DefaultMetadata.DefaultValue) == false;
+                if (_viewModel.WifiApEnable) {
+                    tbApSid.GetBindingExpression(System.Windows.Controls.TextBox.TextProperty).UpdateSource();
+                    flag |= tbApSid.GetValue(System.Windows.Controls.Validation.HasErrorProperty).Equals(System.Windows.Controls.Validation.HasErrorProperty.DefaultMetadata.DefaultValue) == false;
+                }
+                else {
+                    Validation.ClearInvalid(tbApSid.GetBindingExpression(System.Windows.Controls.TextBox.TextProperty));
+                }
 
                 if (_viewModel.GsmEnable) {
                     tbGsmNum.GetBindingExpression(System.Windows.Controls.TextBox.TextProperty).UpdateSource();
