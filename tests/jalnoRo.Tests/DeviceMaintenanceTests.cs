@@ -232,6 +232,12 @@ namespace jalnoRo.Tests
             Mh.SetBrightness(bright);
             Assert.Equal(EErrorCode.Success, Mh.DoSystemRestore(null, file.FilePath).Result);
             Assert.Equal(40, Mh.GetBrightnessData().Result.ReturnData.Brightness);
+
+            // a backup the device refuses (its key expired) is not reported as done
+            Device.ExpireKeys();
+            string refused = Path.Combine(work, "refused.tar");
+            Assert.NotEqual(EErrorCode.Success, Mh.DoSystemBackup(refused, CancellationToken.None, null).Result);
+            Assert.False(File.Exists(refused));
         }
 
         [Fact]
@@ -276,6 +282,10 @@ namespace jalnoRo.Tests
             Assert.Equal(9, all.ReturnData.PixelList.Count);
             Assert.Equal(9, all.ReturnData.ModuleList.Count);
             Assert.Equal(64, all.ReturnData.ModuleWidth);
+
+            // tables that can't be read are a failure, not an empty result
+            Device.Dispose();
+            Assert.NotEqual(0, Mh.GetAllPixelCheckResult().Result.ErrorCode);
         }
 
         [Fact]
