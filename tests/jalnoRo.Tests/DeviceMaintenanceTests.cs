@@ -64,7 +64,6 @@ namespace jalnoRo.Tests
         [Fact]
         public void Module_and_mainboard_tests_are_started_and_stopped()
         {
-            // B1c, B1g
             JalnoRoTileTestParam tiles = new JalnoRoTileTestParam { TileList = new List<JalnoRoModuleTestItem> { new JalnoRoModuleTestItem { Port = 1, HubId = 1, TileNum = 3, TestType = 1 } } };
             Assert.Equal(EErrorCode.Success, Mh.DoModuleTest(tiles).Result);
             JalnoRoMainboardTestParam board = new JalnoRoMainboardTestParam { TestType = 1, NormalTest = new ScreenNormalTestModel { Mode = 1 } };
@@ -77,7 +76,6 @@ namespace jalnoRo.Tests
         [Fact]
         public void Module_upgrade_uploads_the_file_and_the_new_version_shows_when_done()
         {
-            // B1g, B5b
             string fw = Firmware("module.bin", 200000);
             List<CzTilePos> tiles = new List<CzTilePos> { new CzTilePos { Port = 2, HubId = 1, TileNum = 5 } };
             Assert.Equal(EErrorCode.Success, Mh.DoTileUpgrade(fw, tiles, out long taskId, out int progress));
@@ -90,7 +88,7 @@ namespace jalnoRo.Tests
         [Fact]
         public void Hub_and_fan_upgrade_send_a_tar_and_report_progress()
         {
-            // B5: the page packs the chosen files into a tar and upgrades the chosen hubs / fans
+            // the page packs the chosen files into a tar and upgrades the chosen hubs / fans
             Firmware("hub.bin", 50000);
             Assert.True(FileZipHelper.TarFile(new List<string> { Path.Combine(work, "hub.bin") }, work, "hubs.tar"));
             string tar = Path.Combine(work, "hubs.tar");
@@ -126,7 +124,7 @@ namespace jalnoRo.Tests
         [Fact]
         public void Clone_copies_the_source_version_to_the_destinations()
         {
-            // B5a, B5c: upgrade one module / hub / fan, then clone it onto others
+            // upgrade one module / hub / fan, then clone it onto others
             string fw = Firmware("m.bin", 1000);
             Mh.DoTileUpgrade(fw, new List<CzTilePos> { new CzTilePos { Port = 1, HubId = 1, TileNum = 1 } }, out long t1, out _);
             PollToDone(() => Mh.GetModuleTaskProgress(new JalnoRoGetProgressParam { TaskId = t1 }));
@@ -151,7 +149,6 @@ namespace jalnoRo.Tests
         [Fact]
         public void Version_repair_brings_odd_modules_back_to_the_common_version()
         {
-            // B2a
             string fw = Firmware("m.bin", 1000);
             Mh.DoTileUpgrade(fw, new List<CzTilePos> { new CzTilePos { Port = 1, HubId = 2, TileNum = 7 } }, out long t1, out _);
             PollToDone(() => Mh.GetModuleTaskProgress(new JalnoRoGetProgressParam { TaskId = t1 }));
@@ -166,7 +163,6 @@ namespace jalnoRo.Tests
         [Fact]
         public void Module_reset_and_calibration_switch_reach_the_modules()
         {
-            // B5d, B1g
             Assert.Equal(EErrorCode.Success, Mh.DoModuleReset(new JalnoRoTileResetParam { TileList = new List<CzTilePos> { new CzTilePos { Port = 1, HubId = 1, TileNum = 2 } } }));
             Assert.Equal(1, Module(1, 1, 2).TileStatus.PhyResetNum);
 
@@ -179,7 +175,6 @@ namespace jalnoRo.Tests
         [Fact]
         public void Oled_upgrade_runs_to_done()
         {
-            // B5f (OLED)
             string fw = Firmware("oled.bin", 30000);
             Assert.Equal(EErrorCode.Success, Mh.DoOledUpgrade(fw, out long taskId, out _));
             Assert.Equal(100, PollToDone(() => Mh.GetOledUpgradeProgress(new JalnoRoGetProgressParam { TaskId = taskId }).Result));
@@ -188,7 +183,7 @@ namespace jalnoRo.Tests
         [Fact]
         public void System_upgrade_sends_the_firmware_in_chunks_then_waits_for_the_reboot_and_logs_in_again()
         {
-            // B5f (system), B5g: the device restarts and drops every key; the client waits and gets a new one
+            // the device restarts and drops every key; the client waits and gets a new one
             string fw = Firmware("system.bin", 2 * 1048576 + 1000);
             string before = Con.ApiToken;
             List<int> progress = new List<int>();
@@ -202,7 +197,6 @@ namespace jalnoRo.Tests
         [Fact]
         public void System_reboot_waits_for_the_device_and_logs_in_again()
         {
-            // B5g
             string before = Con.ApiToken;
             Assert.Equal(EErrorCode.Success, Mh.DoSystemReset());
             Assert.NotEqual(before, Con.ApiToken);
@@ -212,7 +206,6 @@ namespace jalnoRo.Tests
         [Fact]
         public void Backup_is_downloaded_listed_and_restores_the_settings()
         {
-            // B5h, B5i
             CzBrightConfig bright = Mh.GetBrightnessData().Result.ReturnData;
             bright.Brightness = 40;
             Mh.SetBrightness(bright);
@@ -243,7 +236,6 @@ namespace jalnoRo.Tests
         [Fact]
         public void Diagnosis_runs_with_progress_and_its_report_is_listed_read_and_deleted()
         {
-            // B2c
             JalnoRoDoDiagnosisResult run = Mh.DoSystemDiagnosis().Result;
             Assert.Equal(0, run.ErrorCode);
             JalnoRoGetSystemDiagnosisParam id = new JalnoRoGetSystemDiagnosisParam { ReportId = run.ReturnData.TaskId };
@@ -268,7 +260,6 @@ namespace jalnoRo.Tests
         [Fact]
         public void Pixel_check_runs_to_done_and_its_error_tables_are_read()
         {
-            // B5j
             Assert.Equal(EErrorCode.Success, Mh.DoPixelCheck().Result);
             int progress = 0;
             for (int i = 0; i < 20 && progress < 100; i++)
@@ -291,7 +282,6 @@ namespace jalnoRo.Tests
         [Fact]
         public void Event_log_is_downloaded_as_a_tar()
         {
-            // B3
             string saved = Path.Combine(work, "log.tar");
             List<int> progress = new List<int>();
             Assert.Equal(EErrorCode.EC_OK, Mh.DownloadEventLog(saved, CancellationToken.None, (s, e) => progress.Add(e.ProgressPercentage)).Result);
@@ -307,7 +297,7 @@ namespace jalnoRo.Tests
         [Fact]
         public void Batch_operations_run_the_same_calls_against_each_selected_screen()
         {
-            // C1, C1a, C1b: upgrade and reboot modules on two screens, each reached by address and its own key
+            // upgrade and reboot modules on two screens, each reached by address and its own key
             using (DeviceServer second = StandInHost.StartDevice())
             {
                 string fw = Firmware("batch.bin", 5000);

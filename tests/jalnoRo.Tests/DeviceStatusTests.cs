@@ -18,7 +18,7 @@ namespace jalnoRo.Tests
         [Fact]
         public void Login_then_read_layout_draws_the_screen_and_its_sub_screens()
         {
-            // A2/A3/B4/B1a: log in, read the layout from the device, build the screen from it
+            // log in, read the layout from the device, build the screen from it
             JalnoRoLoginResult login = Mh.AccountLogin(Con.BaseUrl, Con.Account, "tester", Con.Password).Result;
             Assert.Equal(0, login.ErrorCode);
             Assert.False(string.IsNullOrEmpty(login.ReturnData.Token));
@@ -36,7 +36,7 @@ namespace jalnoRo.Tests
         [Fact]
         public void Send_layout_changes_the_device_and_restore_brings_back_the_saved_one()
         {
-            // B4a, B4b, B4d: send a layout with one hub less through every LDU of the DVI map, then reset it
+            // send a layout with one hub less through every LDU of the DVI map, then reset it
             CzScreenLayoutInfo read = Mh.GetLayoutSetting().Result.ReturnData;
             CzScreenLayoutConfig config = read.Layout;
             CzPortLineInfo port2 = config.ScreenLdus[0].LduPorts.First(p => p.PortNo == 2);
@@ -61,7 +61,6 @@ namespace jalnoRo.Tests
         [Fact]
         public void Ldu_setting_is_stored_and_read_back()
         {
-            // B4d
             CzLduConfig cfg = new CzLduConfig { LduList = new List<JalnoRoLduSetting> { new JalnoRoLduSetting { Ip = "10.0.0.9", Mac = "02-00-00-00-00-09", Name = "east" } } };
             Assert.Equal(0, Mh.SetLduSetting(cfg).Result.ErrorCode);
             JalnoRoGetLduSettingResult got = Mh.GetLduSetting().Result;
@@ -72,7 +71,6 @@ namespace jalnoRo.Tests
         [Fact]
         public void Overview_refresh_fills_system_hub_module_and_fan_status()
         {
-            // B1, B2, B2a, B2b
             MagerScreenManage.Instance.ReadScreenStructure(Mh.GetLayoutSetting().Result.ReturnData);
             List<int> progress = new List<int>();
             Assert.Equal(0, (int)Mh.RefreshBaseInfo(true, n => progress.Add(n), null));
@@ -100,7 +98,6 @@ namespace jalnoRo.Tests
         [Fact]
         public void Brightness_set_is_read_back()
         {
-            // B1d, B7
             CzBrightConfig cfg = Mh.GetBrightnessData().Result.ReturnData;
             cfg.Brightness = 77;
             cfg.BrightMode = 1;
@@ -114,7 +111,6 @@ namespace jalnoRo.Tests
         [Fact]
         public void Gamma_display_config_and_display_mode_reach_the_device()
         {
-            // B1e, B7
             CzDisplayConfig cfg = Mh.GetDisplayConfig().Result.ReturnData;
             cfg.PortGamma.First(g => g.PortIdx == 2).GammaIdx = 3;
             Assert.Equal(0, Mh.SetDisplayConfig(cfg).Result.ErrorCode);
@@ -130,7 +126,6 @@ namespace jalnoRo.Tests
         [Fact]
         public void Chromaticity_set_on_the_device_is_reloaded_into_the_screen_config()
         {
-            // A20, B7
             Assert.Equal(0, Mh.SetOriginalChromaticity(new JalnoRoSetOriginalChromaticityParam { ModuleList = new List<CzModuleOriginalChromeParam> { new CzModuleOriginalChromeParam { Chrome = new CzChromeValue(), SaveValueToModule = 1 } } }).Result.ErrorCode);
             Assert.Equal(0, Mh.SetTargetChromaticity(new JalnoRoSetTargetChromaticityParam { ModuleList = new List<CzModuleTargetChromeParam> { new CzModuleTargetChromeParam { ControlIndex = 4, ChromeList = new List<CzChromeValue> { new CzChromeValue() } } } }).Result.ErrorCode);
             Assert.Equal(0, (int)Mh.RefreshChromaticSetting(new JalnoRoGetChromaticityParam()));
@@ -143,11 +138,10 @@ namespace jalnoRo.Tests
         [Fact]
         public void Power_schedule_set_is_read_back()
         {
-            // B7
             CzSchedulePowerRule rule = new CzSchedulePowerRule { Enable = 1, OnDate = "2030-01-01", EndDate = "2030-06-30", StartTime = 730, EndTime = 2215 };
             JalnoRoSetPowerScheduleParam p = new JalnoRoSetPowerScheduleParam { Schedules = new List<CzSchedulePowerRule> { rule, new CzSchedulePowerRule() } };
             Assert.Equal(0, Mh.SetPowerSchedule(p).ErrorCode);
-            // read back into the screen config as the background reload does (A20)
+            // read back into the screen config as the background reload does
             Assert.Equal(0, (int)Mh.RefreshAdvanceSetting());
             List<CzSchedulePowerRule> got = Sign.GetScreenConfig().PowerConfig.Schedules;
             Assert.Equal(2, got.Count);
@@ -158,7 +152,6 @@ namespace jalnoRo.Tests
         [Fact]
         public void Time_and_time_zones_are_read_and_the_time_is_set()
         {
-            // B5e
             JalnoRoGetTimezoneTableResult zones = Mh.GetTimezoneTable().Result;
             Assert.Equal(0, zones.ErrorCode);
             Assert.NotEmpty(zones.ReturnData.TimezoneList);
@@ -176,7 +169,6 @@ namespace jalnoRo.Tests
         [Fact]
         public void Warning_setting_is_stored_and_read_into_the_screen_config()
         {
-            // B6, A20
             Assert.Equal(0, Mh.SetWarningSetting(new CzWarningConfig()).ErrorCode);
             Assert.Equal(0, Mh.GetWarningSetting().Result.ErrorCode);
             Sign.GetScreenConfig().WarningConfig = null;
@@ -187,7 +179,7 @@ namespace jalnoRo.Tests
         [Fact]
         public void System_settings_are_stored_and_read_back()
         {
-            // B8: cloud monitor, connection, NPS, GPS, fan config, e-mail, SFTP, system name, OLED password
+            // cloud monitor, connection, NPS, GPS, fan config, e-mail, SFTP, system name, OLED password
             CzCloudConfig cloud = Mh.GetCloudMonitor().Result.ReturnData;
             cloud.Enable = 1;
             cloud.ServerInfo.HostIp = "10.1.2.3";
@@ -235,7 +227,6 @@ namespace jalnoRo.Tests
         [Fact]
         public void Status_and_operation_logs_are_queried_by_page_and_cleared()
         {
-            // B3, B11
             Mh.SetSystemInfo(new JalnoRoSetSystemInfoParam { SignName = "x" }).Wait();
             CzScreenLayoutConfig layout = Mh.GetLayoutSetting().Result.ReturnData.Layout;
             Assert.Equal(0, Mh.SendLayoutSetting(layout, layout.Metadata.DviSetting, false).Result.ErrorCode);

@@ -152,7 +152,7 @@ namespace jalnoRo.Tests
         [Fact]
         public void ProjectSavedFromADevice_OpensToTheSameScreen()
         {
-            // A3 -> A4 -> A2: read the layout from the device, save it as MainMenuVm.SaveProject does, open it as OpenProjectVm does
+            // read the layout from the device, save it as MainMenuVm.SaveProject does, open it as OpenProjectVm does
             using (ScreenDevice.DeviceServer device = StandInHost.StartDevice())
             {
                 JalnoRoSign read = new JalnoRoSign();
