@@ -80,7 +80,7 @@ namespace zalbeNia.UserControls
                 }
                 else //强制检查
                 {
-                    rst = _viewModel.RefreshData(argType, (int percent) => ShowProgress(percent));
+                    rst = _viewModel.RefreshData(argType, () => _initQueryBgWorker.CancellationPending, (int percent) => ShowProgress(percent));
                 }
             }
             e.Result = rst;

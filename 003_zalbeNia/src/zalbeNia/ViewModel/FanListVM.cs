@@ -136,7 +136,7 @@ namespace zalbeNia.ViewModel
             }
         }
 
-        public EErrorCode RefreshData(int refreshType, MainHttpMethod.QueryComponentStatus cb)
+        public EErrorCode RefreshData(int refreshType, Func<bool> isCancel, MainHttpMethod.QueryComponentStatus cb)
         {
             EErrorCode errCode = EErrorCode.none;
             try
@@ -197,6 +197,11 @@ namespace zalbeNia.ViewModel
                     };
                     do
                     {
+                        if (isCancel())
+                        {
+                            errCode = EErrorCode.CancelGetComponentStateCode;
+                            break;
+                        }
                         var prgStatusTask = MainHttpMethod.Instance.GetComponentStatusProgress(EMagerComponentType.Fan, prgParam);
                         prgStatusTask.Wait();
                         var prgStatusReq = prgStatusTask.Result;
@@ -314,6 +319,7 @@ namespace zalbeNia.ViewModel
             catch (Exception ex)
             {
                 LogHelper.Error("GetFanStatus", ex);
+                errCode = EErrorCode.Exception;
             }
 
             return errCode;

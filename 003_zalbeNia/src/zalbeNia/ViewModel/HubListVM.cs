@@ -311,7 +311,7 @@ namespace zalbeNia.ViewModel
             return errorCode;
         }
 
-        public EErrorCode RefreshData(int refreshType, MainHttpMethod.QueryComponentStatus cb)
+        public EErrorCode RefreshData(int refreshType, Func<bool> isCancel, MainHttpMethod.QueryComponentStatus cb)
         {
             EErrorCode errorCode = EErrorCode.Ok;
             try
@@ -367,6 +367,11 @@ namespace zalbeNia.ViewModel
                     int cnt = 0, failCnt = 0;
                     do
                     {
+                        if (isCancel())
+                        {
+                            errorCode = EErrorCode.CancelGetComponentStateCode;
+                            break;
+                        }
                         var task2 = MainHttpMethod.Instance.GetComponentStatusProgress(EMagerComponentType.Hub, param2);
                         task2.Wait();
                         var ret2 = task2.Result;
@@ -481,6 +486,7 @@ namespace zalbeNia.ViewModel
             catch (Exception e)
             {
                 LogHelper.Error("GetHubStatus", e);
+                errorCode = EErrorCode.Exception;
             }
 
             return errorCode;

@@ -176,10 +176,10 @@ namespace zalbeNia.ViewModel
         /// 执行刷新访问的最终服务器接口类
         /// </summary>
         /// <param name="refreshType">刷新的方法 1 快刷(wallInfo/moduleList)； 2 墙内所有模块的全刷； 3 界面中屏蔽状态的模块刷新</param>
-        /// <param name="isCancel">取消刷新的flag位</param>
+        /// <param name="isCancel">是否已请求取消刷新</param>
         /// <param name="cb">refresh result call back method</param>
         /// <returns></returns>
-        public EErrorCode RefreshData(int refreshType, bool isCancel, jalnoRo.ScreenModel.MainHttpMethod.QueryComponentStatus cb)
+        public EErrorCode RefreshData(int refreshType, Func<bool> isCancel, jalnoRo.ScreenModel.MainHttpMethod.QueryComponentStatus cb)
         {
             EErrorCode eRet = EErrorCode.Success;
             try
@@ -236,7 +236,7 @@ namespace zalbeNia.ViewModel
                     int errNum = 0;
                     do
                     {
-                        if (isCancel)
+                        if (isCancel())
                         {
                             eRet = EErrorCode.CancelGetComponentStateCode;
                             break;
@@ -358,6 +358,7 @@ namespace zalbeNia.ViewModel
             catch(Exception ex)
             {
                 LogHelper.Error("GetModuleStatus", ex);
+                eRet = EErrorCode.Exception;
             }            
             return eRet;
         }

@@ -56,7 +56,7 @@ namespace zalbeNia.UserControls
                 }
                 else
                 {
-                    rst = _viewModel.RefreshData(argument, (percent) =>
+                    rst = _viewModel.RefreshData(argument, () => _initQueryBgWorker.CancellationPending, (percent) =>
                         {
                             ShowProgress(percent);
                         });

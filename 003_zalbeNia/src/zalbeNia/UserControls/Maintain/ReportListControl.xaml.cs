@@ -78,7 +78,7 @@ namespace zalbeNia.UserControls
                 }
                 else
                 {
-                    rst = _viewModel.RefreshData(argument, e.Cancel, (percent) =>
+                    rst = _viewModel.RefreshData(argument, () => _initQueryBgWorker.CancellationPending, (percent) =>
                         {
                             ShowProgress(percent);
                         });
