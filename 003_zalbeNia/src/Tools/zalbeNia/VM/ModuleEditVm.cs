@@ -260,6 +260,11 @@ namespace zalbeNia
                 }
 
                 Reload();
+                foreach (var module in m_screen.Tiles.SelectMany(t => t.Modules))
+                {
+                    module.IsCut = shouldDelCol.Contains(module.Col) || shouldDelRow.Contains(module.Row);
+                    module.IsSelectable = !module.IsCut;
+                }
             }
             catch (Exception)
             {
