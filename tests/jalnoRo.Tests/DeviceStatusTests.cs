@@ -81,6 +81,11 @@ namespace jalnoRo.Tests
             Assert.Equal(200, Sign.GetScreenConfig().BrightConfig.Brightness);
             MagerScreen screen = Sign.GetScreenInfo();
             Assert.All(screen.HubInfoList, h => Assert.Equal("0x0064", h.CpuVersion));
+            // a module answered without its status block is still listed
+            List<CzModuleBody> bodies = Mh.GetModuleInfoList(null, null).Result.ReturnData.InfoList;
+            bodies[0].TileStatus = null;
+            screen.ResetModuleList(bodies);
+            Assert.Equal("Err/Err", screen.ModuleInfoList.Single(m => m.Port == bodies[0].Port && m.HubId == bodies[0].HubId && m.TileNum == bodies[0].ModuleId).EthStatus);
             Assert.Equal(2, Mh.GetFanInfoList(null, null).Result.ReturnData.InfoList.Count);
             Assert.True(Mh.GetHasFans().Result.ReturnData.FanEnble);
 

@@ -285,16 +285,16 @@ namespace jalnoRo.ScreenModel
         private void UpdateModuleInfo(JalnoRoModuleDto dto, CzModuleBody tileItem)
         {
             dto.Temperature = String.Format("{0}℃", tileItem.TileTemperature?.Temperature);
-            long ledRedDeadNum = (int)(tileItem.TileStatus?.LedRDeadNum & 0x7FFFFFFF);
-            long ledGreenDeadNum = (int)(tileItem.TileStatus?.LedGDeadNum & 0x7FFFFFFF);
-            long ledblueDeadNum = (int)(tileItem.TileStatus?.LedBDeadNum & 0x7FFFFFFF);
+            long ledRedDeadNum = (int)((tileItem.TileStatus?.LedRDeadNum ?? 0) & 0x7FFFFFFF);
+            long ledGreenDeadNum = (int)((tileItem.TileStatus?.LedGDeadNum ?? 0) & 0x7FFFFFFF);
+            long ledblueDeadNum = (int)((tileItem.TileStatus?.LedBDeadNum ?? 0) & 0x7FFFFFFF);
             dto.PixelError = String.Format("R:{0}; G:{1}; B:{2}", ledRedDeadNum, ledGreenDeadNum, ledblueDeadNum);
             dto.Voltage = String.Format("[{0:F2}V] [{1:F2}V]", tileItem.TilePower?.Voltage1 / 1000.0, tileItem.TilePower?.Voltage2 / 1000.0);
             dto.WarnStatus = tileItem.TileStatus?.WarnStatus ?? 0;
             dto.ErrorStatus = tileItem.TileStatus?.ErrorStatus ?? 0;
             dto.EthStatus = String.Format("{0}/{1}",
-               ((tileItem.TileStatus.EthernetStatus & 0x01) > 0 ? "OK" : "Err"),
-                ((tileItem.TileStatus.EthernetStatus & 0x02) > 0 ? "OK" : "Err"));
+               ((tileItem.TileStatus?.EthernetStatus & 0x01) > 0 ? "OK" : "Err"),
+                ((tileItem.TileStatus?.EthernetStatus & 0x02) > 0 ? "OK" : "Err"));
 
             dto.LinkStatus = tileItem.TileStatus?.LinkStatus ?? 0;
             dto.CpuVersion = String.Format("0x{0:X4}", tileItem.TileInfo?.CpuVersion ?? 0);
@@ -325,11 +325,11 @@ namespace jalnoRo.ScreenModel
             dto.Runtime = ConvertHelper.GetRunTimeUnit(tileItem.TileStatus?.RunTime ?? 0);
             dto.Status = (int)EMagerStatus.Normal;
             dto.ColorStatus = (int)EMagerStatus.Normal;
-            dto.ErrorStatus = tileItem.TileStatus.ErrorStatus;
-            dto.WarnStatus = tileItem.TileStatus.WarnStatus;
+            dto.ErrorStatus = tileItem.TileStatus?.ErrorStatus ?? 0;
+            dto.WarnStatus = tileItem.TileStatus?.WarnStatus ?? 0;
 
             dto.ErrorList = new List<CzAbnormalItemDto>();
-            if (tileItem.TileStatus.ErrorDetail != null)
+            if (tileItem.TileStatus?.ErrorDetail != null)
             {
                 foreach(JalnoRoAbnormalDetail t in tileItem.TileStatus.ErrorDetail)
                 {
@@ -342,7 +342,7 @@ namespace jalnoRo.ScreenModel
             }
 
             dto.WarnList = new List<CzAbnormalItemDto>();
-            if (tileItem.TileStatus.WarnDetail!=null)
+            if (tileItem.TileStatus?.WarnDetail!=null)
             {
                 foreach (JalnoRoAbnormalDetail t in tileItem.TileStatus.WarnDetail)
                 {
@@ -355,6 +355,10 @@ namespace jalnoRo.ScreenModel
             }
 
             dto.SignalError = tileItem.TileStatus?.SignalErrorType ?? 0;
+            if (tileItem.TileStatus == null)
+            {
+                return;
+            }
             if (tileItem.TileStatus.LinkStatus == 1)
             {
                 dto.Status = (int)EMagerStatus.Err;
