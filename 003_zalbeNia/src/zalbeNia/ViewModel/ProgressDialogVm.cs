@@ -1009,7 +1009,7 @@ namespace zalbeNia.ViewModel
                                             MainHttpMethod.Instance.RemoteRequestQue.Enqueue(ramsParm);
                                         }
 
-                                        break;
+                                        return (EErrorCode) res.ErrorCode;
                                     }
 
                                     Task.Delay(1000).Wait();
