@@ -72,7 +72,7 @@ namespace zalbeNia.PopWindow
             if (_running)
             {
                 _cts.Cancel();
-                _viewModel.StartConnect();
+                _viewModel.StopConnect();
             }
         }
     }
