@@ -240,9 +240,9 @@ namespace CloudServer
         private IResult QueryAppointments(HttpRequest req, IEnumerable<Appointment> source)
         {
             var status = req.Query["Status"].ToString().Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
-            string handler = req.Query["HandlerId"].ToString();
+            string handler = req.Query["HandlerId"].ToString(), org = req.Query["ApplyOrg"].ToString();
             var rows = source.Where(a => (status.Length == 0 || status.Contains(a.Status.ToString()))
-                    && (handler.Length == 0 || a.HandlerId == handler))
+                    && (handler.Length == 0 || a.HandlerId == handler) && (org.Length == 0 || a.ApplyOrg == org))
                 .OrderBy(a => a.AppointmentTime).ToList();
             var page = Page(rows, QueryInt(req, "PageNo", 1), QueryInt(req, "PageRow"));
             return Reply(Codes.Ok, new { Total = rows.Count, Records = page });

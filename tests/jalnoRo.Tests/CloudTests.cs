@@ -248,6 +248,10 @@ namespace jalnoRo.Tests
             CzRamsGetAppointmentListResponse log = Mh.GetAppiontHistory(query).Result;
             Assert.Equal(0, log.ErrorCode);
             Assert.Equal("5", log.Data.Records.Single().Id);
+            // the organisation filter is applied by the server, so the total counts only that organisation
+            query.HandlerId = null;
+            query.ApplyOrg = "Org B";
+            Assert.Equal(0, Mh.GetAppiontHistory(query).Result.Data.Total);
         }
 
         [Fact]

@@ -210,6 +210,7 @@ namespace jalnoRo.ScreenModel.Models.HttpUtilities
         public int PageRow { get; set; }
         public string Status { get; set; }
         public string HandlerId { get; set; }
+        public string ApplyOrg { get; set; }
     }
 
     public class CzRamsAppointmentListData

@@ -145,6 +145,7 @@ namespace zalbeNia.ViewModel
                     PageNo = pageNo,
                     PageRow = PageSize,
                     Status = SelectedStatus?.OptionValue?.ToString(),
+                    ApplyOrg = SelectedOrg?.OptionValue as string,
                 };
                 var task = QueryAppointments(param);
                 task.Wait();
