@@ -184,8 +184,7 @@ namespace zalbeNia.ViewModel
                 TotalIndex = 1;
             }
             RecordList.Clear();
-            string org = SelectedOrg?.OptionValue as string;
-            foreach (var item in _records.Where(t => string.IsNullOrEmpty(org) || t.ApplyOrg == org))
+            foreach (var item in _records)
             {
                 RecordList.Add(new AppointmentRecordDto(item));
             }
